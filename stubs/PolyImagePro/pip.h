@@ -1,0 +1,46 @@
+/* Stand-in for the closed native engine PolyImagePro.dll (see ../../README.md): shared declarations.
+   Sessions are small numbers (an index into the table below), images are held through MagickWand. */
+#ifndef PIP_H
+#define PIP_H
+#include <stdint.h>
+#include <stddef.h>
+#include <wand/MagickWand.h>
+
+typedef void (*ProgressCallback)(uint32_t arg, int16_t percent);
+typedef void (*PushUndoRedoCallback)(uint32_t arg, uint32_t isUndoPush);
+
+typedef struct
+{
+    int used;
+    MagickWand *wand;            /* the image; NULL when the session holds none */
+    char *error;                 /* last error message (UTF-8) */
+    char *comment;
+    int format;                  /* FormatType the image was loaded from */
+    uint32_t originalWidth, originalHeight, pageCount;
+    double gamma;
+    PushUndoRedoCallback pushCallback;
+    uint32_t pushArg;
+    /* load and save settings */
+    int autoDetect, autoRotate, psdComposite, load16, save16, jpegQuality, jpegProgressiveStrict;
+    int bigEndianTIFF, fastThumbs, saveICC;
+    double imageGamma;
+    char sampling[32];
+    uint32_t scanLines;
+    volatile int abortLoad;
+    /* pixel memory handed out by cGetBitsPtr and cGetBITMAPINFOPtr */
+    unsigned char *bits, *bitmapInfo;
+} Session;
+
+Session *pip_session(uint32_t handle);                   /* NULL unless a live session */
+Session *pip_image(uint32_t handle);                     /* NULL (with a message) unless it holds an image */
+void pip_error(Session *s, const char *fmt, ...);
+void pip_wand_error(Session *s, MagickWand *w, const char *what);
+void pip_set_image(Session *s, MagickWand *w, int format);   /* takes ownership of w */
+void pip_changed(Session *s);                            /* drops pixel memory handed out before */
+uint16_t *pip_bstr(const char *utf8);                    /* a BSTR as Mono frees it */
+char *pip_utf8(const uint16_t *utf16);                   /* malloc'd */
+void *pip_safearray(const void *data, uint32_t count, uint32_t elementSize);
+int pip_format_of(const char *magick);
+int pip_bits_per_pixel(MagickWand *w);
+void pip_progress(ProgressCallback cb, uint32_t arg, int percent);
+#endif
