@@ -943,10 +943,17 @@ namespace PolyImageProNet
 			try
 			{
 
-				// This constructor reads the native buffer in place rather than copying it, so bm
-				// is only valid while the session's bits stay put. The stride must be the
-				// 4-byte-aligned row length.
-				bm = new Bitmap((int)info.width, (int)info.height, (int)rasterLength(info), format, bitsPtr);
+				// The rows are copied through LockBits, since libgdiplus takes a 24 bpp buffer handed
+				// to the Scan0 constructor as 4 bytes a pixel. Each row is the 4-byte-aligned length.
+				bm = new Bitmap((int)info.width, (int)info.height, format);
+				System.Drawing.Imaging.BitmapData data = bm.LockBits(new Rectangle(0, 0, bm.Width, bm.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, format);
+				byte[] row = new byte[rasterLength(info)];
+				for(int y = 0; y < bm.Height; y++)
+				{
+					System.Runtime.InteropServices.Marshal.Copy(new IntPtr(bitsPtr.ToInt64() + y * row.Length), row, 0, row.Length);
+					System.Runtime.InteropServices.Marshal.Copy(row, 0, new IntPtr(data.Scan0.ToInt64() + y * data.Stride), Math.Min(row.Length, Math.Abs(data.Stride)));
+				}
+				bm.UnlockBits(data);
 
 				bool success = (info.bitsPerPixel <= 8);
 
@@ -957,9 +964,9 @@ namespace PolyImageProNet
 					getColorPalette(info, ref bm);
 				}
 
-				// The copy detaches the result from the native buffer, so later edits to the
-				// session do not alter a bitmap already returned.
-				bmReverse = new Bitmap(bm);
+				// Clone rather than the Bitmap(Image) copy, which libgdiplus does not flip for
+				// indexed formats.
+				bmReverse = bm.Clone(new Rectangle(0, 0, bm.Width, bm.Height), bm.PixelFormat);
 				// A 180° rotation plus a horizontal flip is a vertical flip. It reverses the row
 				// order of the engine's buffer.
 				bmReverse.RotateFlip(RotateFlipType.Rotate180FlipX);

@@ -289,7 +289,7 @@ namespace PolyImageProNet
 		/// by the marshaller. The caller gets its own copy.
 		/// </summary>
 		[DllImport(dllName)]
-		public static extern uint cSaveToMemory(uint session, FormatType Format, [MarshalAs(UnmanagedType.SafeArray)] out byte[] Data, CallBackDelegate callBack, uint callbackArg);
+		public static extern uint cSaveToMemory(uint session, FormatType Format, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] Data, CallBackDelegate callBack, uint callbackArg);
 
 		/// <summary>
 		/// Each coefficient count is a byte, so at most 255 values per channel are read. Each count
@@ -312,7 +312,7 @@ namespace PolyImageProNet
 		public static extern void cSetAutoICCProfile(UInt32 session, [MarshalAs(UnmanagedType.LPStr)] string FileName);
 		
 		[DllImport(dllName)]
-		public static extern UInt32 cGetAlphaMask(UInt32 session, [MarshalAs(UnmanagedType.SafeArray)] out byte[] data);
+		public static extern UInt32 cGetAlphaMask(UInt32 session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] data);
 		
 		[DllImport(dllName)]
 		public static extern UInt32 cBilevelImageIsBlank(UInt32 session, byte Sensitivity, byte DetectTBMargin, byte DetectLRMargin);
@@ -331,7 +331,7 @@ namespace PolyImageProNet
 		public static extern UInt32 cGetBITMAPINFOPtr(UInt32 session, out IntPtr ptr);		
 	
 		[DllImport(dllName)]
-		public static extern UInt32 cGetDIB(UInt32 session, [MarshalAs(UnmanagedType.SafeArray)] out byte[] DIB, UInt32 includeAlpha);
+		public static extern UInt32 cGetDIB(UInt32 session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] DIB, UInt32 includeAlpha);
 	
 		/// <summary>
 		/// This overload and the one below bind the same export and differ only in the element type
@@ -339,19 +339,19 @@ namespace PolyImageProNet
 		/// overload chosen.
 		/// </summary>
 		[DllImport(dllName)]
-		public static extern UInt32 cGetImage16(uint session, [MarshalAs(UnmanagedType.SafeArray)] out byte[] data);
+		public static extern UInt32 cGetImage16(uint session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] data);
 	
 		[DllImport(dllName)]
-		public static extern UInt32 cGetImage16(uint session, [MarshalAs(UnmanagedType.SafeArray)] out Int16[] data);
+		public static extern UInt32 cGetImage16(uint session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "short")] out Int16[] data);
 	
 		[DllImport(dllName)]
-		public static extern UInt32 cGetImageChannels(UInt32 session, [MarshalAs(UnmanagedType.SafeArray)] out byte[] red, [MarshalAs(UnmanagedType.SafeArray)] out byte[] green, [MarshalAs(UnmanagedType.SafeArray)] out byte[] blue, [MarshalAs(UnmanagedType.SafeArray)] out byte[] alpha);
+		public static extern UInt32 cGetImageChannels(UInt32 session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] red, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] green, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] blue, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] alpha);
 	
 		/// <summary>
 		/// The colour channels come back as Int16 arrays. Alpha stays as bytes in both overloads.
 		/// </summary>
 		[DllImport(dllName)]
-		public static extern UInt32 cGetImageChannels(UInt32 session, [MarshalAs(UnmanagedType.SafeArray)] out Int16[] red, [MarshalAs(UnmanagedType.SafeArray)] out Int16[] green, [MarshalAs(UnmanagedType.SafeArray)] out Int16[] blue, [MarshalAs(UnmanagedType.SafeArray)] out byte[] alpha);
+		public static extern UInt32 cGetImageChannels(UInt32 session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "short")] out Int16[] red, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "short")] out Int16[] green, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "short")] out Int16[] blue, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] alpha);
 
 		/// <summary>
 		/// The channel arrays are passed as bare pointers with no length. The DLL takes their sizes
@@ -367,7 +367,7 @@ namespace PolyImageProNet
 		/// Four SAFEARRAYs are returned, and each is copied into managed memory and freed.
 		/// </summary>
 		[DllImport(dllName)]
-		public static extern void cGetImageHistogram(UInt32 session, [MarshalAs(UnmanagedType.SafeArray)] out int[] luminance, [MarshalAs(UnmanagedType.SafeArray)] out int[] red, [MarshalAs(UnmanagedType.SafeArray)] out int[] green, [MarshalAs(UnmanagedType.SafeArray)] out int[] blue, UInt32 luminosity);
+		public static extern void cGetImageHistogram(UInt32 session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "int")] out int[] luminance, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "int")] out int[] red, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "int")] out int[] green, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "int")] out int[] blue, UInt32 luminosity);
 
 		[DllImport(dllName)]
 		public static extern UInt16 cGetImageColorTemperature(UInt32 session);
@@ -408,7 +408,7 @@ namespace PolyImageProNet
 		public static extern UInt32 cGetImageName(UInt32 session, [MarshalAs(UnmanagedType.BStr)] out string Name);
 
 		[DllImport(dllName)]
-		public static extern UInt32 cGetImageICCProfile(UInt32 session, [MarshalAs(UnmanagedType.SafeArray)] out byte[] Profile);
+		public static extern UInt32 cGetImageICCProfile(UInt32 session, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] Profile);
 
 		[DllImport(dllName)]
 		public static extern void cGetGIF_TimeDelay(UInt32 pSession, out UInt32 TimeDelay);
@@ -708,7 +708,7 @@ namespace PolyImageProNet
 		public static extern uint cEXIF_GetMakerNoteOffset(uint pEXIF, out Int32 pVal);
 
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetMakerNote(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetMakerNote(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		/// <summary>
 		/// Length is the only size the DLL sees for Dta.
@@ -757,7 +757,7 @@ namespace PolyImageProNet
 		/// prefix it holds is not interpreted here.
 		/// </summary>
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetUserComment(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetUserComment(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		[DllImport(dllName)]
 		public static extern uint cEXIF_PutUserComment(uint pEXIF, [MarshalAs(UnmanagedType.LPArray)] byte[] Dta, uint Length);
@@ -895,7 +895,7 @@ namespace PolyImageProNet
 		public static extern uint cEXIF_PutISOSpeed(uint pEXIF, Int16 newVal);
 
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetOECF(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetOECF(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		[DllImport(dllName)]
 		public static extern uint cEXIF_PutOECF(uint pEXIF, [MarshalAs(UnmanagedType.LPArray)] byte[] Dta, uint Length);
@@ -907,7 +907,7 @@ namespace PolyImageProNet
 		public static extern uint cEXIF_PutFlashEnergy(uint pEXIF, double newVal);
 
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetSpatialFrequencyResponse(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetSpatialFrequencyResponse(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		[DllImport(dllName)]
 		public static extern uint cEXIF_PutSpatialFrequencyResponse(uint pEXIF, [MarshalAs(UnmanagedType.LPArray)] byte[] Dta, uint Length);
@@ -961,7 +961,7 @@ namespace PolyImageProNet
 		public static extern uint cEXIF_PutSceneType(uint pEXIF, Int16 newVal);
 
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetCFAPattern(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetCFAPattern(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		[DllImport(dllName)]
 		public static extern uint cEXIF_PutCFAPattern(uint pEXIF, [MarshalAs(UnmanagedType.LPArray)] byte[] Dta, uint Length);
@@ -1099,7 +1099,7 @@ namespace PolyImageProNet
 		public static extern uint cEXIF_PutSharpness(uint pEXIF, Int16 newVal);
 
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetDeviceSettingDescription(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetDeviceSettingDescription(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		[DllImport(dllName)]
 		public static extern uint cEXIF_PutDeviceSettingDescription(uint pEXIF, [MarshalAs(UnmanagedType.LPArray)] byte[] Dta, uint Length);
@@ -1377,13 +1377,13 @@ namespace PolyImageProNet
 		public static extern uint cEXIF_PutGPSDestDistance(uint pEXIF, double newVal);
 
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetGPSProcessingMethod(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetGPSProcessingMethod(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		[DllImport(dllName)]
 		public static extern uint cEXIF_PutGPSProcessingMethod(uint pEXIF, [MarshalAs(UnmanagedType.LPArray)] byte[] Dta, uint Length);
 
 		[DllImport(dllName)]
-		public static extern uint cEXIF_GetGPSAreaInformation(uint pEXIF, [MarshalAs(UnmanagedType.SafeArray)] out byte[] pVal);
+		public static extern uint cEXIF_GetGPSAreaInformation(uint pEXIF, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(SafeArrayMarshaler), MarshalCookie = "byte")] out byte[] pVal);
 
 		[DllImport(dllName)]
 		public static extern uint cEXIF_PutGPSAreaInformation(uint pEXIF, [MarshalAs(UnmanagedType.LPArray)] byte[] Dta, uint Length);

@@ -21,7 +21,8 @@ typedef struct
     PushUndoRedoCallback pushCallback;
     uint32_t pushArg;
     /* load and save settings */
-    int autoDetect, autoRotate, psdComposite, load16, save16, jpegQuality, jpegProgressiveStrict;
+    int autoDetect, autoRotate, psdComposite, load16, save16, jpegQuality, jpegBestAccuracy;
+    double jpeg2000Rate;
     int bigEndianTIFF, fastThumbs, saveICC;
     double imageGamma;
     char sampling[32];

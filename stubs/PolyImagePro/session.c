@@ -206,7 +206,10 @@ int pip_bits_per_pixel(MagickWand *w)
     case GrayscaleType:
         return deep ? 16 : 8;
     case PaletteType:
-        return 8;
+    {
+        size_t n = MagickGetImageColors(w);
+        return n <= 2 ? 1 : n <= 16 ? 4 : 8;
+    }
     case GrayscaleMatteType:
     case PaletteMatteType:
     case TrueColorMatteType:
