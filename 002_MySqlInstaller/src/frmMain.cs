@@ -141,7 +141,8 @@ namespace MySqlInstaller
 				return;
 			}
 
-			string targetFolder = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MySql"), "MySqlServer");
+			// Made absolute: under Mono Program Files is empty, and mysqld-nt.exe runs from its bin folder.
+			string targetFolder = Path.GetFullPath(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MySql"), "MySqlServer"));
 			// The plain name is tried first (i = -1), then the suffixes ".000" to ".998"; for
 			// example, i = 7 gives "MySqlServer.007".
 			for(int i = -1; i < 999; i++)
