@@ -28,6 +28,20 @@ typedef struct
     char sampling[32];
     uint32_t scanLines;
     volatile int abortLoad;
+    /* selection, undo/redo, transparency and the background colour */
+    int hasRect, inverse;
+    int32_t left, top, right, bottom;
+    int16_t feather;
+    unsigned char *opMask;
+    size_t opMaskSize;
+    int autoUndo;
+    uint32_t undoLimit;
+    MagickWand *undo[64], *redo[64];
+    int undoCount, redoCount;
+    int hasTransparent;
+    uint32_t transparentColor;
+    int16_t tolerance, transparentIndex;
+    uint32_t backgroundColor;
     /* pixel memory handed out by cGetBitsPtr and cGetBITMAPINFOPtr */
     unsigned char *bits, *bitmapInfo;
 } Session;
@@ -43,5 +57,7 @@ char *pip_utf8(const uint16_t *utf16);                   /* malloc'd */
 void *pip_safearray(const void *data, uint32_t count, uint32_t elementSize);
 int pip_format_of(const char *magick);
 int pip_bits_per_pixel(MagickWand *w);
+void pip_replace(Session *s, MagickWand *w);                 /* an edit: pushes undo when automatic */
+void pip_color(PixelWand *p, uint32_t rgb);                  /* 0x00BBGGRR */
 void pip_progress(ProgressCallback cb, uint32_t arg, int percent);
 #endif

@@ -86,6 +86,8 @@ static void init_session(Session *s)
     s->psdComposite = 1;
     s->jpegQuality = 75;
     s->format = 30; /* UNKNOWN */
+    s->transparentIndex = -1;
+    s->backgroundColor = 0xFFFFFF;
 }
 
 uint32_t cNewSession(void)
@@ -115,6 +117,8 @@ uint32_t cDupSession(uint32_t from)
     *s = *f;
     s->error = NULL;
     s->bits = s->bitmapInfo = NULL;
+    s->opMask = NULL;
+    s->undoCount = s->redoCount = 0;
     s->pushCallback = keep.pushCallback;
     s->pushArg = keep.pushArg;
     s->comment = f->comment ? strdup(f->comment) : NULL;
@@ -132,6 +136,11 @@ void cDestroySession(uint32_t handle)
     pip_changed(s);
     free(s->error);
     free(s->comment);
+    free(s->opMask);
+    while (s->undoCount)
+        DestroyMagickWand(s->undo[--s->undoCount]);
+    while (s->redoCount)
+        DestroyMagickWand(s->redo[--s->redoCount]);
     memset(s, 0, sizeof *s);
 }
 
