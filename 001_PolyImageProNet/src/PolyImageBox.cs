@@ -374,9 +374,9 @@ namespace PolyImageProNet
 
 		public void copyFrom(PolyImageBox box)
 		{
-			// This works on a copy of the other box's image, and the selection of the copy is
-			// cleared.
-			m_P = new PolyImagePro(box.m_P);
+			// This works on a copy of the other box's image, kept in this box's own PolyImagePro so
+			// that its events stay subscribed, and the selection of the copy is cleared.
+			m_P.copyFrom(box.m_P);
 			m_P.setOpRectangle(new Rectangle(-1,-1,0,0));
 			Invalidate();
 		}
@@ -1177,6 +1177,8 @@ namespace PolyImageProNet
 			{
 				if (disposing)
 				{
+					// The marquee timer would otherwise go on drawing on the disposed control.
+					m_AreaTimer.Dispose();
 					if(m_P != null)
 					{
 						m_P.Dispose();

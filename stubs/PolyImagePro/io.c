@@ -65,7 +65,11 @@ static uint32_t finish_load(Session *s, MagickWand *w, int page, const char *wha
         DestroyMagickWand(w);
         return 0;
     }
+    MagickSetProgressMonitor(w, NULL, NULL);
+    for (size_t i = 0; i < pages; i++)
+        MagickSetIteratorIndex(w, (ssize_t)i), MagickSetImageProgressMonitor(w, NULL, NULL);
     int format = pip_format_of(MagickGetImageFormat(w));
+    MagickWand *frames = format == 66 && pages > 1 ? MagickCoalesceImages(w) : NULL;
     MagickSetIteratorIndex(w, page);
     if (format == 31 && !s->psdComposite && pages > 1)
     {
@@ -84,8 +88,6 @@ static uint32_t finish_load(Session *s, MagickWand *w, int page, const char *wha
         DestroyMagickWand(w);
         w = one;
     }
-    MagickSetProgressMonitor(w, NULL, NULL);
-    MagickSetImageProgressMonitor(w, NULL, NULL);
     if (s->autoRotate)
         MagickAutoOrientImage(w);
     if (!s->load16 && MagickGetImageDepth(w) > 8)
@@ -94,6 +96,8 @@ static uint32_t finish_load(Session *s, MagickWand *w, int page, const char *wha
         MagickSetImageGamma(w, s->imageGamma);
     pip_set_image(s, w, format);
     s->pageCount = (uint32_t)pages;
+    s->frames = frames;
+    s->frameIndex = page;
     s->scanLines = (uint32_t)MagickGetImageHeight(w);
     return 1;
 }

@@ -42,6 +42,10 @@ typedef struct
     uint32_t transparentColor;
     int16_t tolerance, transparentIndex;
     uint32_t backgroundColor;
+    MagickWand *frames;          /* an animated GIF's frames, coalesced */
+    int frameIndex;
+    void *displayProfile;        /* ICC profile the display goes through */
+    size_t displayProfileSize;
     /* pixel memory handed out by cGetBitsPtr and cGetBITMAPINFOPtr */
     unsigned char *bits, *bitmapInfo;
 } Session;

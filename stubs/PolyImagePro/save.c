@@ -68,6 +68,13 @@ static MagickWand *prepare(Session *s, int format)
     MagickSetImageDepth(w, s->save16 && MagickGetImageDepth(s->wand) > 8 ? 16 : 8);
     if (!s->saveICC)
         MagickProfileImage(w, "icc", NULL, 0);
+    if (s->hasTransparent)
+    {
+        PixelWand *t = NewPixelWand();
+        pip_color(t, s->transparentColor);
+        MagickTransparentPaintImage(w, t, 0, s->tolerance * QuantumRange / 255.0, MagickFalse);
+        DestroyPixelWand(t);
+    }
     return w;
 }
 

@@ -66,6 +66,9 @@ void pip_set_image(Session *s, MagickWand *w, int format)
     if (s->wand)
         DestroyMagickWand(s->wand);
     pip_changed(s);
+    if (s->frames)
+        DestroyMagickWand(s->frames);
+    s->frames = NULL;
     s->wand = w;
     s->format = format;
     s->originalWidth = (uint32_t)MagickGetImageWidth(w);
@@ -118,6 +121,7 @@ uint32_t cDupSession(uint32_t from)
     s->error = NULL;
     s->bits = s->bitmapInfo = NULL;
     s->opMask = NULL;
+    s->frames = f->frames ? CloneMagickWand(f->frames) : NULL;
     s->undoCount = s->redoCount = 0;
     s->pushCallback = keep.pushCallback;
     s->pushArg = keep.pushArg;
@@ -137,6 +141,8 @@ void cDestroySession(uint32_t handle)
     free(s->error);
     free(s->comment);
     free(s->opMask);
+    if (s->frames)
+        DestroyMagickWand(s->frames);
     while (s->undoCount)
         DestroyMagickWand(s->undo[--s->undoCount]);
     while (s->redoCount)
