@@ -64,4 +64,13 @@ int pip_bits_per_pixel(MagickWand *w);
 void pip_replace(Session *s, MagickWand *w);                 /* an edit: pushes undo when automatic */
 void pip_color(PixelWand *p, uint32_t rgb);                  /* 0x00BBGGRR */
 void pip_progress(ProgressCallback cb, uint32_t arg, int percent);
+/* exports the other files call */
+uint32_t cNewSession(void);
+void cDestroySession(uint32_t handle);
+uint32_t cLoadDataEx(uint32_t handle, const unsigned char *data, uint32_t length, int16_t page, const char *fileType,
+                     int16_t boxWidth, int16_t boxHeight, int32_t resample, ProgressCallback cb, uint32_t arg);
+uint32_t pip_exif_new(const unsigned char *data, size_t size);
+unsigned char *pip_exif_save(uint32_t handle, size_t *size);
+uint32_t pip_iptc_new(const unsigned char *data, size_t size);
+unsigned char *pip_iptc_save(uint32_t handle, size_t *size);
 #endif
