@@ -84,7 +84,7 @@ static MagickWand *shown(Session *s, double displayGamma, uint32_t showTranspare
     else if (!showTransparencies)
         MagickSetImageAlphaChannel(w, DeactivateAlphaChannel);
     if (s->displayProfile)
-        MagickProfileImage(w, "icc", s->displayProfile, s->displayProfileSize);
+        pip_convert(w, s->displayProfile, s->displayProfileSize, 0);
     return w;
 }
 

@@ -154,7 +154,13 @@ uint32_t cLoadImageW(uint32_t handle, const uint16_t *fileName, int16_t page, Pr
     Progress p;
     MagickWand *w = new_wand(s, &p, cb, arg);
     char *name = pip_utf8(fileName);
-    uint32_t ok = read_file(s, name, &p, w) && finish_load(s, w, page, name);
+    const char *dot = strrchr(name, '.');
+    static const char *raws[] = {"dng", "crw", "cr2", "nef", "orf", "raf", "pef", "srf", "erf", "kdc", "mrw", "arw", "rw2", NULL};
+    int isRaw = 0;
+    for (int i = 0; dot && raws[i]; i++)
+        isRaw |= strcasecmp(dot + 1, raws[i]) == 0;
+    uint32_t ok = isRaw ? (DestroyMagickWand(w), pip_load_raw(s, name, cb, arg))
+                        : read_file(s, name, &p, w) && finish_load(s, w, page, name);
     if (ok)
         MagickSetImageFilename(s->wand, name);
     free(name);

@@ -44,6 +44,9 @@ typedef struct
     uint32_t backgroundColor;
     MagickWand *frames;          /* an animated GIF's frames, coalesced */
     int frameIndex;
+    /* camera raw settings of loads, and the temperature the image was developed at */
+    uint16_t rawTemperature, imageTemperature;
+    int rawMethod, rawBalance, rawGamma, useCIECAM02;
     void *displayProfile;        /* ICC profile the display goes through */
     size_t displayProfileSize;
     /* pixel memory handed out by cGetBitsPtr and cGetBITMAPINFOPtr */
@@ -69,6 +72,8 @@ uint32_t cNewSession(void);
 void cDestroySession(uint32_t handle);
 uint32_t cLoadDataEx(uint32_t handle, const unsigned char *data, uint32_t length, int16_t page, const char *fileType,
                      int16_t boxWidth, int16_t boxHeight, int32_t resample, ProgressCallback cb, uint32_t arg);
+int pip_convert(MagickWand *w, const void *profile, size_t size, int32_t intent);
+uint32_t pip_load_raw(Session *s, const char *name, ProgressCallback cb, uint32_t arg);
 uint32_t pip_exif_new(const unsigned char *data, size_t size);
 unsigned char *pip_exif_save(uint32_t handle, size_t *size);
 uint32_t pip_iptc_new(const unsigned char *data, size_t size);

@@ -91,6 +91,8 @@ static void init_session(Session *s)
     s->format = 30; /* UNKNOWN */
     s->transparentIndex = -1;
     s->backgroundColor = 0xFFFFFF;
+    s->rawMethod = 2;
+    s->rawBalance = s->rawGamma = 1;
 }
 
 uint32_t cNewSession(void)
@@ -121,6 +123,8 @@ uint32_t cDupSession(uint32_t from)
     s->error = NULL;
     s->bits = s->bitmapInfo = NULL;
     s->opMask = NULL;
+    s->displayProfile = NULL;
+    s->displayProfileSize = 0;
     s->frames = f->frames ? CloneMagickWand(f->frames) : NULL;
     s->undoCount = s->redoCount = 0;
     s->pushCallback = keep.pushCallback;
@@ -141,6 +145,7 @@ void cDestroySession(uint32_t handle)
     free(s->error);
     free(s->comment);
     free(s->opMask);
+    free(s->displayProfile);
     if (s->frames)
         DestroyMagickWand(s->frames);
     while (s->undoCount)
