@@ -943,33 +943,32 @@ namespace PolyImageProNet
 			try
 			{
 
-				// The rows are copied through LockBits, since libgdiplus takes a 24 bpp buffer handed
-				// to the Scan0 constructor as 4 bytes a pixel. Each row is the 4-byte-aligned length.
+				// The rows are copied through LockBits, the engine's bottom row first, since libgdiplus
+				// takes a 24 bpp buffer handed to the Scan0 constructor as 4 bytes a pixel, and neither
+				// clones nor flips 1 bpp bitmaps whole. Each row is the 4-byte-aligned length.
 				bm = new Bitmap((int)info.width, (int)info.height, format);
 				System.Drawing.Imaging.BitmapData data = bm.LockBits(new Rectangle(0, 0, bm.Width, bm.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, format);
 				byte[] row = new byte[rasterLength(info)];
 				for(int y = 0; y < bm.Height; y++)
 				{
 					System.Runtime.InteropServices.Marshal.Copy(new IntPtr(bitsPtr.ToInt64() + y * row.Length), row, 0, row.Length);
-					System.Runtime.InteropServices.Marshal.Copy(row, 0, new IntPtr(data.Scan0.ToInt64() + y * data.Stride), Math.Min(row.Length, Math.Abs(data.Stride)));
+					System.Runtime.InteropServices.Marshal.Copy(row, 0, new IntPtr(data.Scan0.ToInt64() + (bm.Height - 1 - y) * data.Stride), Math.Min(row.Length, Math.Abs(data.Stride)));
 				}
 				bm.UnlockBits(data);
 
 				bool success = (info.bitsPerPixel <= 8);
 
-				// Indexed formats need the session's colour table set before the copy below, which
-				// reads pixel colours through the palette.
+				// Indexed formats need the session's colour table, through which their pixels are
+				// read.
 				if(success)
 				{
 					getColorPalette(info, ref bm);
 				}
 
-				// Clone rather than the Bitmap(Image) copy, which libgdiplus does not flip for
-				// indexed formats.
-				bmReverse = bm.Clone(new Rectangle(0, 0, bm.Width, bm.Height), bm.PixelFormat);
-				// A 180° rotation plus a horizontal flip is a vertical flip. It reverses the row
-				// order of the engine's buffer.
-				bmReverse.RotateFlip(RotateFlipType.Rotate180FlipX);
+				// The bitmap owns its copy of the rows, already the right way up, so later edits to the
+				// session do not alter a bitmap already returned.
+				bmReverse = bm;
+				bm = null;
 
 			}
 			finally

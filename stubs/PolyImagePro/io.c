@@ -162,7 +162,10 @@ uint32_t cLoadImageW(uint32_t handle, const uint16_t *fileName, int16_t page, Pr
     uint32_t ok = isRaw ? (DestroyMagickWand(w), pip_load_raw(s, name, cb, arg))
                         : read_file(s, name, &p, w) && finish_load(s, w, page, name);
     if (ok)
+    {
         MagickSetImageFilename(s->wand, name);
+        pip_tiff_attach_exif(s->wand, name);
+    }
     free(name);
     return ok;
 }

@@ -102,7 +102,7 @@ uint32_t cImageIsDCFOptionalColorSpace(uint32_t h)
     uint32_t exif = 0, ok = 0;
     if (s && cGetImageEXIF_Info(h, &exif))
     {
-        uint16_t *index;
+        uint16_t *index = NULL;
         int32_t space;
         extern uint32_t cEXIF_GetInteropIndex(uint32_t, uint16_t **);
         extern uint32_t cEXIF_GetColorSpace(uint32_t, int32_t *);
@@ -233,6 +233,7 @@ uint32_t cGetImageFileMetadata(const char *name, uint32_t strict, uint32_t favor
         return 0;
     }
     MagickSetFirstIterator(w);
+    pip_tiff_attach_exif(w, name);
     size_t size;
     const unsigned char *data = profile(w, "exif", &size);
     if (data)
@@ -351,7 +352,7 @@ uint32_t cMergeMetadata(const char *inName, const char *outName, uint32_t exif, 
                 MagickSetImageProfile(w, "exif", exifData, exifSize);
             if (iptcData)
                 MagickSetImageProfile(w, "iptc", iptcData, iptcSize);
-            if (MagickWriteImages(w, outName, MagickTrue) == MagickFalse)
+            if (MagickWriteImages(w, outName, MagickTrue) == MagickFalse || !pip_tiff_write_profiles(w, outName))
                 message = "The output file cannot be written.";
         }
         DestroyMagickWand(w);

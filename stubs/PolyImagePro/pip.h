@@ -74,6 +74,10 @@ uint32_t cLoadDataEx(uint32_t handle, const unsigned char *data, uint32_t length
                      int16_t boxWidth, int16_t boxHeight, int32_t resample, ProgressCallback cb, uint32_t arg);
 int pip_convert(MagickWand *w, const void *profile, size_t size, int32_t intent);
 uint32_t pip_load_raw(Session *s, const char *name, ProgressCallback cb, uint32_t arg);
+int pip_tiff_put_metadata(const char *name, const unsigned char *exif, size_t exifSize, const unsigned char *iptc, size_t iptcSize);
+unsigned char *pip_tiff_exif(const char *name, size_t *size);
+void pip_tiff_attach_exif(MagickWand *w, const char *name);
+int pip_tiff_write_profiles(MagickWand *w, const char *name);
 uint32_t pip_exif_new(const unsigned char *data, size_t size);
 unsigned char *pip_exif_save(uint32_t handle, size_t *size);
 uint32_t pip_iptc_new(const unsigned char *data, size_t size);

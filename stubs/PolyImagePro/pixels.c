@@ -59,7 +59,7 @@ static void make_dib(MagickWand *w, int bpp, unsigned char **info, size_t *infoS
         palette = CloneMagickWand(w);
         MagickSetImageType(palette, PaletteType);
         PixelWand *p = NewPixelWand();
-        size_t n = MagickGetImageColors(palette);
+        size_t n = GetImageFromMagickWand(palette)->colors;
         for (size_t i = 0; i < n && i < (size_t)colors; i++)
         {
             MagickGetImageColormapColor(palette, i, p);

@@ -106,6 +106,8 @@ uint32_t cSave(uint32_t handle, const char *name, int32_t format, uint32_t appen
     MagickBooleanType ok = MagickWriteImages(all, name, MagickTrue);
     if (ok == MagickFalse)
         pip_wand_error(s, all, name);
+    else
+        pip_tiff_write_profiles(w, name);
     if (all != w)
         DestroyMagickWand(all);
     DestroyMagickWand(w);

@@ -227,7 +227,7 @@ int pip_bits_per_pixel(MagickWand *w)
         return deep ? 16 : 8;
     case PaletteType:
     {
-        size_t n = MagickGetImageColors(w);
+        size_t n = GetImageFromMagickWand(w)->colors ? GetImageFromMagickWand(w)->colors : MagickGetImageColors(w);
         return n <= 2 ? 1 : n <= 16 ? 4 : 8;
     }
     case GrayscaleMatteType:

@@ -83,6 +83,11 @@ namespace PolyImageProNet.Tests
                 Assert.True(pip.save(saved, FormatType.JPG, false));
                 Assert.True(pip.load(saved, 0));
                 Assert.Equal("Me", pip.EXIF_Info.Artist);
+                string tiff = Path.Combine(TestImages.Folder, "with-exif.tif");
+                Assert.True(pip.save(tiff, FormatType.TIFF_LZW, false));
+                Assert.Equal("Me", ExifTool("-s3 -Artist " + tiff));
+                Assert.True(pip.load(tiff, 0));
+                Assert.Equal(400, pip.EXIF_Info.ISOSpeed);
             }
         }
 
@@ -124,6 +129,14 @@ namespace PolyImageProNet.Tests
                 string text;
                 Assert.True(iptc.getAsString("=", "; ", out text));
                 Assert.Contains("Headline=Head", text);
+
+                pip.newImage(10, 10, Color.Red);
+                pip.IPTC_Info = mine;
+                string tiff = Path.Combine(TestImages.Folder, "with-iptc.tif");
+                Assert.True(pip.save(tiff, FormatType.TIFF_Uncompressed, false));
+                Assert.True(pip.load(tiff, 0));
+                Assert.Equal("Head", pip.IPTC_Info.Headline);
+                Assert.Equal(2, pip.IPTC_Info.Keyword_Count);
 
                 using(PolyImagePro none = Engine.Licensed())
                 {
