@@ -88,13 +88,6 @@ static MagickWand *shown(Session *s, double displayGamma, uint32_t showTranspare
     return w;
 }
 
-static FilterTypes filter_of(int32_t method)
-{
-    static const FilterTypes filters[] = {PointFilter, PointFilter, PointFilter, TriangleFilter,
-                                          CubicFilter, MitchellFilter, LanczosFilter, SincFilter};
-    return method >= 0 && method < 8 ? filters[method] : TriangleFilter;
-}
-
 /* Fitted to the bounds when auto-scaling (no more than the expansion limit), else at the scale from the
    origin; centred when asked. Hands back where image pixel 0,0 lies (before the origin) and the scale. */
 uint32_t cDrawImageEx(uint32_t h, void *hdc, const RECT *bounds, uint32_t backColor, uint32_t autoScale, double scale,
@@ -129,7 +122,7 @@ uint32_t cDrawImageEx(uint32_t h, void *hdc, const RECT *bounds, uint32_t backCo
         *yOffset = bounds->top + (int32_t)((bh - height * scale) / 2);
     *resultScale = scale;
     MagickWand *w = shown(s, displayGamma, showTransparencies);
-    int ok = draw(hdc, bounds, backColor, w, scale, *xOffset - (int32_t)(origin.x * scale), *yOffset - (int32_t)(origin.y * scale), filter_of(resample));
+    int ok = draw(hdc, bounds, backColor, w, scale, *xOffset - (int32_t)(origin.x * scale), *yOffset - (int32_t)(origin.y * scale), pip_filter(resample));
     DestroyMagickWand(w);
     return ok;
 }

@@ -102,7 +102,7 @@ static uint32_t finish_load(Session *s, MagickWand *w, int page, const char *wha
     return 1;
 }
 
-static FilterTypes filter_of(int resample)
+FilterTypes pip_filter(int32_t resample)
 {
     static const FilterTypes filters[] = {PointFilter, PointFilter, PointFilter, TriangleFilter,
                                           CubicFilter, MitchellFilter, LanczosFilter, SincFilter};
@@ -120,7 +120,7 @@ static void fit_box(MagickWand *w, int boxWidth, int boxHeight, int resample, in
     if (fast)
         MagickSampleImage(w, nw ? nw : 1, nh ? nh : 1);
     else
-        MagickResizeImage(w, nw ? nw : 1, nh ? nh : 1, filter_of(resample), 1.0);
+        MagickResizeImage(w, nw ? nw : 1, nh ? nh : 1, pip_filter(resample), 1.0);
 }
 
 static uint32_t read_file(Session *s, const char *name, Progress *p, MagickWand *w)

@@ -245,7 +245,7 @@ uint32_t cGetImageFileMetadata(const char *name, uint32_t strict, uint32_t favor
     return 1;
 }
 
-static unsigned char *read_all(const char *name, size_t *size)
+unsigned char *pip_read_file(const char *name, size_t *size)
 {
     FILE *f = fopen(name, "rb");
     if (!f)
@@ -316,7 +316,7 @@ static int drop_metadata(const unsigned char *seg, size_t size, void *arg)
 uint32_t cMergeMetadata(const char *inName, const char *outName, uint32_t exif, uint32_t iptc, uint16_t **error)
 {
     size_t n, exifSize = 0, iptcSize = 0;
-    unsigned char *in = read_all(inName, &n);
+    unsigned char *in = pip_read_file(inName, &n);
     unsigned char *exifData = exif ? pip_exif_save(exif, &exifSize) : NULL, *iptcData = iptc ? pip_iptc_save(iptc, &iptcSize) : NULL;
     const char *message = NULL;
     if (!in)
@@ -373,7 +373,7 @@ static int drop_comment(const unsigned char *seg, size_t size, void *arg)
 uint32_t cMergeComment(const char *comment, const char *jpegName, const char *outName)
 {
     size_t n, size;
-    unsigned char *in = read_all(jpegName, &n);
+    unsigned char *in = pip_read_file(jpegName, &n);
     if (!in || !is_jpeg(in, n) || strlen(comment) > 65000)
     {
         free(in);

@@ -596,13 +596,6 @@ uint32_t cOpSetPixelColor(uint32_t h, int32_t x, int32_t y, uint16_t r, uint16_t
     return finish(s, w, 1);
 }
 
-static FilterTypes filter_of(int32_t method)
-{
-    static const FilterTypes filters[] = {PointFilter, PointFilter, PointFilter, TriangleFilter,
-                                          CubicFilter, MitchellFilter, LanczosFilter, SincFilter};
-    return method >= 0 && method < 8 ? filters[method] : TriangleFilter;
-}
-
 /* PreserveBlack and PreserveWhite keep thin dark (light) lines: each pixel first takes the darkest
    (lightest) of the area that shrinks into it. */
 uint32_t cOpResizeEx(uint32_t h, int16_t newWidth, int16_t newHeight, int32_t method, uint32_t keepAspect)
@@ -629,7 +622,7 @@ uint32_t cOpResizeEx(uint32_t h, int16_t newWidth, int16_t newHeight, int32_t me
         MagickStatisticImage(w, method == 1 ? MinimumStatistic : MaximumStatistic, kx, ky);
     }
     if (MagickResizeImage(w, (size_t)(nw + 0.5) ? (size_t)(nw + 0.5) : 1, (size_t)(nh + 0.5) ? (size_t)(nh + 0.5) : 1,
-                          filter_of(method), 1.0) == MagickFalse)
+                          pip_filter(method), 1.0) == MagickFalse)
         return failed(s, w, "Resize");
     s->hasRect = 0;
     return finish(s, w, 1);

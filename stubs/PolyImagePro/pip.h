@@ -66,6 +66,8 @@ int pip_format_of(const char *magick);
 int pip_bits_per_pixel(MagickWand *w);
 void pip_replace(Session *s, MagickWand *w);                 /* an edit: pushes undo when automatic */
 void pip_color(PixelWand *p, uint32_t rgb);                  /* 0x00BBGGRR */
+FilterTypes pip_filter(int32_t resample);                     /* for a ResampleType */
+unsigned char *pip_read_file(const char *name, size_t *size); /* malloc'd, NULL when unreadable */
 void pip_progress(ProgressCallback cb, uint32_t arg, int percent);
 /* exports the other files call */
 uint32_t cNewSession(void);

@@ -25,23 +25,16 @@ static uint32_t value_size(const Entry *e)
     return (e->type < 14 ? sizes[e->type] : 1) * e->count;
 }
 
+/* The file when it is a TIFF, its byte order noted. */
 static unsigned char *read_file(const char *name, size_t *size)
 {
-    FILE *f = fopen(name, "rb");
-    if (!f)
-        return NULL;
-    fseek(f, 0, SEEK_END);
-    long n = ftell(f);
-    fseek(f, 0, SEEK_SET);
-    unsigned char *data = malloc(n > 0 ? (size_t)n + 8 : 8);
-    *size = fread(data, 1, n > 0 ? (size_t)n : 0, f);
-    fclose(f);
-    if (*size < 8 || !((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42)))
+    unsigned char *data = pip_read_file(name, size);
+    if (data && (*size < 8 || !((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42))))
     {
         free(data);
         return NULL;
     }
-    be = data[0] == 'M';
+    be = data && data[0] == 'M';
     return data;
 }
 
