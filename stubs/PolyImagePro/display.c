@@ -74,14 +74,9 @@ static MagickWand *shown(Session *s, double displayGamma, uint32_t showTranspare
     MagickWand *w = CloneMagickWand(s->wand);
     if (displayGamma > 0 && displayGamma != processingGamma)
         MagickGammaImage(w, displayGamma / processingGamma);
-    if (showTransparencies && s->hasTransparent)
-    {
-        PixelWand *t = NewPixelWand();
-        pip_color(t, s->transparentColor);
-        MagickTransparentPaintImage(w, t, 0, s->tolerance * QuantumRange / 255.0, MagickFalse);
-        DestroyPixelWand(t);
-    }
-    else if (!showTransparencies)
+    if (showTransparencies)
+        pip_paint_transparent(s, w);
+    else
         MagickSetImageAlphaChannel(w, DeactivateAlphaChannel);
     if (s->displayProfile)
         pip_convert(w, s->displayProfile, s->displayProfileSize, 0);

@@ -123,7 +123,7 @@ static void fit_box(MagickWand *w, int boxWidth, int boxHeight, int resample, in
         MagickResizeImage(w, nw ? nw : 1, nh ? nh : 1, pip_filter(resample), 1.0);
 }
 
-static uint32_t read_file(Session *s, const char *name, Progress *p, MagickWand *w)
+static uint32_t read_file(Session *s, const char *name, MagickWand *w)
 {
     char *spec = malloc(strlen(name) + 16);
     const char *dot = strrchr(name, '.');
@@ -142,7 +142,6 @@ static uint32_t read_file(Session *s, const char *name, Progress *p, MagickWand 
         DestroyMagickWand(w);
         return 0;
     }
-    (void)p;
     return 1;
 }
 
@@ -160,7 +159,7 @@ uint32_t cLoadImageW(uint32_t handle, const uint16_t *fileName, int16_t page, Pr
     for (int i = 0; dot && raws[i]; i++)
         isRaw |= strcasecmp(dot + 1, raws[i]) == 0;
     uint32_t ok = isRaw ? (DestroyMagickWand(w), pip_load_raw(s, name, cb, arg))
-                        : read_file(s, name, &p, w) && finish_load(s, w, page, name);
+                        : read_file(s, name, w) && finish_load(s, w, page, name);
     if (ok)
     {
         MagickSetImageFilename(s->wand, name);
@@ -178,7 +177,7 @@ uint32_t cLoadThumbnailExW(uint32_t handle, const uint16_t *fileName, int16_t bo
     Progress p;
     MagickWand *w = new_wand(s, &p, NULL, 0);
     char *name = pip_utf8(fileName);
-    uint32_t ok = read_file(s, name, &p, w) && finish_load(s, w, 0, name);
+    uint32_t ok = read_file(s, name, w) && finish_load(s, w, 0, name);
     if (ok)
         fit_box(s->wand, boxWidth, boxHeight, resample, s->fastThumbs);
     free(name);

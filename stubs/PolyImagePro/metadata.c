@@ -10,9 +10,9 @@
 
 static const unsigned char *profile(MagickWand *w, const char *name, size_t *size)
 {
-    return (const unsigned char *)GetImageProfile(GetImageFromMagickWand(w), name) ?
-               (*size = GetStringInfoLength(GetImageProfile(GetImageFromMagickWand(w), name)),
-                GetStringInfoDatum(GetImageProfile(GetImageFromMagickWand(w), name))) : (*size = 0, NULL);
+    const StringInfo *p = GetImageProfile(GetImageFromMagickWand(w), name);
+    *size = p ? GetStringInfoLength(p) : 0;
+    return p ? GetStringInfoDatum(p) : NULL;
 }
 
 uint32_t cGetImageEXIF_Info(uint32_t h, uint32_t *exif)
@@ -108,8 +108,7 @@ uint32_t cImageIsDCFOptionalColorSpace(uint32_t h)
         extern uint32_t cEXIF_GetColorSpace(uint32_t, int32_t *);
         ok = cEXIF_GetColorSpace(exif, &space) && space == 0xFFFF && cEXIF_GetInteropIndex(exif, &index) &&
              index[0] == 'R' && index[1] == '0' && index[2] == '3';
-        if (index)
-            free((uint32_t *)index - 1);
+        pip_bstr_free(index);
         extern void cDestroyEXIF(uint32_t);
         cDestroyEXIF(exif);
     }

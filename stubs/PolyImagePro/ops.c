@@ -892,13 +892,7 @@ uint32_t cMergeTransparency(uint32_t h, uint32_t color)
     MagickWand *w = CloneMagickWand(s->wand);
     PixelWand *back = NewPixelWand();
     pip_color(back, color);
-    if (s->hasTransparent)
-    {
-        PixelWand *t = NewPixelWand();
-        pip_color(t, s->transparentColor);
-        MagickTransparentPaintImage(w, t, 0, Q(s->tolerance), MagickFalse);
-        DestroyPixelWand(t);
-    }
+    pip_paint_transparent(s, w);
     MagickSetImageBackgroundColor(w, back);
     DestroyPixelWand(back);
     if (MagickSetImageAlphaChannel(w, RemoveAlphaChannel) == MagickFalse)
@@ -932,6 +926,16 @@ uint32_t cBilevelImageIsBlank(uint32_t h, uint8_t sensitivity, uint8_t tbMargin,
             dark += v[y * width + x] < 128;
     free(v);
     return dark * 1000 <= (size_t)sensitivity * all;
+}
+
+void pip_paint_transparent(Session *s, MagickWand *w)
+{
+    if (!s->hasTransparent)
+        return;
+    PixelWand *t = NewPixelWand();
+    pip_color(t, s->transparentColor);
+    MagickTransparentPaintImage(w, t, 0, Q(s->tolerance), MagickFalse);
+    DestroyPixelWand(t);
 }
 
 uint32_t cSetTransparentColorInfo(uint32_t h, uint32_t color, int16_t tolerance)

@@ -60,12 +60,14 @@ void pip_wand_error(Session *s, MagickWand *w, const char *what);
 void pip_set_image(Session *s, MagickWand *w, int format);   /* takes ownership of w */
 void pip_changed(Session *s);                            /* drops pixel memory handed out before */
 uint16_t *pip_bstr(const char *utf8);                    /* a BSTR as Mono frees it */
+void pip_bstr_free(uint16_t *bstr);                      /* one the stand-in made for itself */
 char *pip_utf8(const uint16_t *utf16);                   /* malloc'd */
 void *pip_safearray(const void *data, uint32_t count, uint32_t elementSize);
 int pip_format_of(const char *magick);
 int pip_bits_per_pixel(MagickWand *w);
 void pip_replace(Session *s, MagickWand *w);                 /* an edit: pushes undo when automatic */
 void pip_color(PixelWand *p, uint32_t rgb);                  /* 0x00BBGGRR */
+void pip_paint_transparent(Session *s, MagickWand *w);      /* the transparent colour, if set, made transparent */
 FilterTypes pip_filter(int32_t resample);                     /* for a ResampleType */
 unsigned char *pip_read_file(const char *name, size_t *size); /* malloc'd, NULL when unreadable */
 void pip_progress(ProgressCallback cb, uint32_t arg, int percent);

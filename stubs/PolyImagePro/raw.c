@@ -237,7 +237,7 @@ static void copy_metadata(Raw *r, MagickWand *w)
     uint32_t e = pip_exif_new(NULL, 0);
     uint16_t *make = pip_bstr(r->lr->idata.make), *model = pip_bstr(r->lr->idata.model);
     cEXIF_PutMake(e, make), cEXIF_PutModel(e, model);
-    free((uint32_t *)make - 1), free((uint32_t *)model - 1);
+    pip_bstr_free(make), pip_bstr_free(model);
     if (r->lr->other.iso_speed > 0)
         cEXIF_PutISOSpeed(e, (int16_t)r->lr->other.iso_speed);
     if (r->lr->other.shutter > 0)
@@ -253,7 +253,7 @@ static void copy_metadata(Raw *r, MagickWand *w)
         strftime(date, sizeof date, "%Y:%m:%d %H:%M:%S", localtime(&t));
         uint16_t *d = pip_bstr(date);
         cEXIF_PutDateTimeOriginal(e, d);
-        free((uint32_t *)d - 1);
+        pip_bstr_free(d);
     }
     size_t size;
     unsigned char *data = pip_exif_save(e, &size);

@@ -68,13 +68,7 @@ static MagickWand *prepare(Session *s, int format)
     MagickSetImageDepth(w, s->save16 && MagickGetImageDepth(s->wand) > 8 ? 16 : 8);
     if (!s->saveICC)
         MagickProfileImage(w, "icc", NULL, 0);
-    if (s->hasTransparent)
-    {
-        PixelWand *t = NewPixelWand();
-        pip_color(t, s->transparentColor);
-        MagickTransparentPaintImage(w, t, 0, s->tolerance * QuantumRange / 255.0, MagickFalse);
-        DestroyPixelWand(t);
-    }
+    pip_paint_transparent(s, w);
     return w;
 }
 
@@ -191,7 +185,6 @@ uint32_t cSavePalette(uint32_t handle, const char *name)
     Session *s = pip_image(handle);
     if (!s)
         return 0;
-    size_t n = MagickGetImageColors(s->wand);
     if (MagickGetImageType(s->wand) != PaletteType && MagickGetImageType(s->wand) != BilevelType &&
         MagickGetImageType(s->wand) != GrayscaleType)
     {
@@ -200,7 +193,7 @@ uint32_t cSavePalette(uint32_t handle, const char *name)
     }
     MagickWand *w = CloneMagickWand(s->wand);
     MagickSetImageType(w, PaletteType);
-    n = MagickGetImageColors(w);
+    size_t n = MagickGetImageColors(w);
     FILE *f = fopen(name, "w");
     if (!f)
     {

@@ -198,9 +198,7 @@ void cNewImage(uint32_t handle, int32_t width, int32_t height, uint32_t color)
         return;
     MagickWand *w = NewMagickWand();
     PixelWand *p = NewPixelWand();
-    PixelSetRed(p, (color & 0xFF) / 255.0);
-    PixelSetGreen(p, ((color >> 8) & 0xFF) / 255.0);
-    PixelSetBlue(p, ((color >> 16) & 0xFF) / 255.0);
+    pip_color(p, color);
     if (MagickNewImage(w, (size_t)width, (size_t)height, p) == MagickFalse)
     {
         pip_wand_error(s, w, "New image");
@@ -287,6 +285,12 @@ uint16_t *pip_bstr(const char *utf8)
     out[k] = 0;
     block[0] = (uint32_t)(k * 2);
     return out;
+}
+
+void pip_bstr_free(uint16_t *bstr)
+{
+    if (bstr)
+        free((uint32_t *)bstr - 1);
 }
 
 char *pip_utf8(const uint16_t *in)
