@@ -26,33 +26,62 @@ static Raw *raws[MAX_RAW + 1];
 
 static Raw *raw(uint32_t h) { return h && h <= MAX_RAW ? raws[h] : NULL; }
 
-/* The colour of black-body light at kelvin, as linear RGB with green 1. */
-static void kelvin_rgb(double kelvin, double rgb[3])
+static double det3(double m[3][3])
 {
-    double t = kelvin / 100, r, g, b;
-    r = t <= 66 ? 255 : 329.698727446 * pow(t - 60, -0.1332047592);
-    g = t <= 66 ? 99.4708025861 * log(t) - 161.1195681661 : 288.1221695283 * pow(t - 60, -0.0755148492);
-    b = t >= 66 ? 255 : t <= 19 ? 1 : 138.5177312231 * log(t - 10) - 305.0447927307;
-    double c[3] = {r, g, b};
-    for (int i = 0; i < 3; i++)
+    return m[0][0] * (m[1][1] * m[2][2] - m[1][2] * m[2][1]) - m[0][1] * (m[1][0] * m[2][2] - m[1][2] * m[2][0]) +
+           m[0][2] * (m[1][0] * m[2][1] - m[1][1] * m[2][0]);
+}
+
+/* The white balance multipliers (green 1) for light of the temperature in kelvin, in the camera's own channels:
+   the light's linear sRGB colour taken back through LibRaw's camera to sRGB matrix and the camera's daylight
+   multipliers. Its colour: the daylight locus from 4000 K, the black-body locus below. */
+static void kelvin_mul(const Raw *r, double kelvin, double mul[3])
+{
+    double t = kelvin, x, y;
+    if (t >= 4000)
     {
-        double v = (c[i] < 1 ? 1 : c[i] > 255 ? 255 : c[i]) / 255;
-        rgb[i] = v <= 0.04045 ? v / 12.92 : pow((v + 0.055) / 1.055, 2.4);
+        x = t <= 7000 ? -4.6070e9 / (t * t * t) + 2.9678e6 / (t * t) + 0.09911e3 / t + 0.244063
+                      : -2.0064e9 / (t * t * t) + 1.9018e6 / (t * t) + 0.24748e3 / t + 0.237040;
+        y = -3 * x * x + 2.870 * x - 0.275;
     }
-    rgb[0] /= rgb[1], rgb[2] /= rgb[1], rgb[1] = 1;
+    else
+    {
+        x = -0.2661239e9 / (t * t * t) - 0.2343589e6 / (t * t) + 0.8776956e3 / t + 0.179910;
+        y = t <= 2222 ? -1.1063814 * x * x * x - 1.34811020 * x * x + 2.18555832 * x - 0.20219683
+                      : -0.9549476 * x * x * x - 1.37418593 * x * x + 2.09137015 * x - 0.16748867;
+    }
+    static const double srgb[3][3] = {{3.2406, -1.5372, -0.4986}, {-0.9689, 1.8758, 0.0415}, {0.0557, -0.2040, 1.0570}};
+    double xyz[3] = {x / y, 1, (1 - x - y) / y}, rgb[3], a[3][3], cam[3];
+    for (int i = 0; i < 3; i++)
+        rgb[i] = srgb[i][0] * xyz[0] + srgb[i][1] * xyz[1] + srgb[i][2] * xyz[2];
+    for (int i = 0; i < 3; i++)
+        for (int j = 0; j < 3; j++)
+            a[i][j] = r->lr->rawdata.color.rgb_cam[i][j];
+    double det = det3(a);
+    for (int c = 0; c < 3; c++)
+    {
+        double b[3][3]; /* Cramer's rule: the balanced camera channel that the matrix takes to rgb */
+        memcpy(b, a, sizeof b);
+        for (int i = 0; i < 3; i++)
+            b[i][c] = rgb[i];
+        float pre = r->lr->rawdata.color.pre_mul[c] > 0 ? r->lr->rawdata.color.pre_mul[c] : 1;
+        cam[c] = fmax(1e-6, (det != 0 ? det3(b) / det : rgb[c]) / pre);
+    }
+    for (int c = 0; c < 3; c++)
+        mul[c] = cam[1] / cam[c];
 }
 
 /* The temperature whose light the white balance multipliers correct. */
-static uint16_t temperature_of(const float *mul)
+static uint16_t temperature_of(const Raw *r, const float *mul)
 {
-    double best = 1e30, rgb[3];
+    double best = 1e30, m[3];
     uint16_t t = 5000;
     if (mul[0] <= 0 || mul[2] <= 0)
         return t;
     for (int k = 2000; k <= 12000; k += 50)
     {
-        kelvin_rgb(k, rgb);
-        double d = fabs(log((rgb[2] / rgb[0]) / (mul[0] / mul[2])));
+        kelvin_mul(r, k, m);
+        double d = fabs(log((m[0] / m[2]) / (mul[0] / mul[2])));
         if (d < best)
             best = d, t = (uint16_t)k;
     }
@@ -89,7 +118,7 @@ static Raw *open_raw(const char *name, int method, ProgressCallback cb, uint32_t
         free(r);
         return NULL;
     }
-    r->temperature = temperature_of(r->lr->color.cam_mul);
+    r->temperature = temperature_of(r, r->lr->color.cam_mul);
     pip_progress(cb, arg, 100);
     return r;
 }
@@ -192,12 +221,11 @@ static libraw_processed_image_t *process(Raw *r, int useCameraWB, int applyColor
         memcpy(p->user_mul, r->mul, sizeof r->mul);
     else if (!useCameraWB && !r->autoWB)
     {
-        double rgb[3];
-        kelvin_rgb(r->temperature ? r->temperature : 5000, rgb);
-        p->user_mul[0] = (float)(1 / rgb[0]), p->user_mul[1] = p->user_mul[3] = 1, p->user_mul[2] = (float)(1 / rgb[2]);
+        double mul[3];
+        kelvin_mul(r, r->temperature ? r->temperature : 5000, mul);
+        p->user_mul[0] = (float)mul[0], p->user_mul[1] = p->user_mul[3] = 1, p->user_mul[2] = (float)mul[2];
     }
-    if (!applyGamma)
-        p->gamm[0] = p->gamm[1] = 1;
+    p->gamm[0] = applyGamma ? 0.45 : 1, p->gamm[1] = applyGamma ? 4.5 : 1; /* LibRaw's own curve, or none */
     int status = libraw_dcraw_process(r->lr), error = 0;
     return status == LIBRAW_SUCCESS ? libraw_dcraw_make_mem_image(r->lr, &error) : NULL;
 }
@@ -222,7 +250,7 @@ uint32_t cRAW_SetNeutralFromRegion(uint32_t h, uint32_t row, uint32_t col, uint3
         return 0;
     r->mul[0] = (float)(sum[1] / sum[0]), r->mul[1] = r->mul[3] = 1, r->mul[2] = (float)(sum[1] / sum[2]);
     r->neutral = 1, r->autoWB = 0;
-    r->temperature = temperature_of(r->mul);
+    r->temperature = temperature_of(r, r->mul);
     return 1;
 }
 

@@ -8,7 +8,7 @@ namespace PolyImageProNet.Tests
 {
     public class LoadSaveTests
     {
-        static void AssertPixel(PolyImagePro pip, int x, int y, int r, int g, int b, int tolerance = 0)
+        internal static void AssertPixel(PolyImagePro pip, int x, int y, int r, int g, int b, int tolerance = 0)
         {
             ushort pr, pg, pb;
             Assert.True(pip.getPixelColor(new Point(x, y), out pr, out pg, out pb));

@@ -10,7 +10,8 @@ namespace PolyImageProNet.Tests
     public class RawIccTests
     {
         /// <summary>
-        /// A minimal uncompressed linear DNG: 32 x 24, grey on the left half, green on the right, 16 bits.
+        /// A minimal uncompressed linear DNG: 32 x 24, grey on the left half, green on the right, 16 bits, shot in
+        /// daylight by a camera whose red and blue channels are less sensitive than its green.
         /// </summary>
         static string Dng()
         {
@@ -19,7 +20,7 @@ namespace PolyImageProNet.Tests
             var w = new BinaryWriter(pixels);
             for(int y = 0; y < height; y++)
                 for(int x = 0; x < width; x++)
-                    foreach(ushort v in x < 16 ? new ushort[] { 30000, 30000, 30000 } : new ushort[] { 10000, 40000, 20000 })
+                    foreach(ushort v in x < 16 ? new ushort[] { 16500, 30000, 22500 } : new ushort[] { 5500, 40000, 15000 })
                         w.Write(v);
             var extra = new MemoryStream();
             var tags = new List<Tuple<ushort, ushort, uint, byte[]>>();
@@ -28,14 +29,14 @@ namespace PolyImageProNet.Tests
             Func<ushort, byte[]> u16 = v => BitConverter.GetBytes((uint)v);
             Func<string, byte[]> ascii = s => System.Text.Encoding.ASCII.GetBytes(s + "\0");
             var matrix = new MemoryStream();
-            // XYZ to camera: the camera sees linear sRGB.
-            foreach(int v in new[] { 32406, -15372, -4986, -9689, 18758, 415, 557, -2040, 10570 })
+            // XYZ to camera: linear sRGB, its red seen at 0.55 and its blue at 0.75.
+            foreach(int v in new[] { 17823, -8455, -2742, -9689, 18758, 415, 418, -1530, 7928 })
             {
                 matrix.Write(BitConverter.GetBytes(v), 0, 4);
                 matrix.Write(BitConverter.GetBytes(10000), 0, 4);
             }
             var neutral = new MemoryStream();
-            foreach(uint v in new uint[] { 5000, 10000, 10000, 10000, 7000, 10000 })
+            foreach(uint v in new uint[] { 5500, 10000, 10000, 10000, 7500, 10000 })
                 neutral.Write(BitConverter.GetBytes(v), 0, 4);
             tag(254, 4, 1, u32(0));
             tag(256, 3, 1, u16(width));
@@ -129,6 +130,15 @@ namespace PolyImageProNet.Tests
                 Assert.Equal(32, raw.width);
                 Assert.Equal(24, raw.height);
 
+                int daylight = raw.colorTemperature;
+                Assert.InRange(daylight, 6000, 7000);
+                Assert.True(pip.developCameraRaw(raw, true, false));
+                int[] grey = Rgb(pip, 4, 5);
+                Assert.Equal(grey[0], grey[2]);
+                raw.colorTemperature = daylight;
+                Assert.True(pip.developCameraRaw(raw, false, false));
+                LoadSaveTests.AssertPixel(pip, 4, 5, grey[0], grey[1], grey[2], 3);
+
                 raw.OperationProgress += p => progress.Add(p);
                 raw.colorTemperature = 3000;
                 Assert.Equal(3000, raw.colorTemperature);
@@ -151,6 +161,8 @@ namespace PolyImageProNet.Tests
                 Assert.True(pip.developCameraRaw(raw, false, false));
                 int[] neutral = Rgb(pip, 24, 5);
                 Assert.InRange(neutral[0] - neutral[2], -3, 3);
+                Assert.True(pip.developCameraRaw(raw, true, false));
+                Assert.Equal(grey, Rgb(pip, 4, 5)); // still with its gamma
 
                 pip.rawColorTemperature = 5500;
                 Assert.True(pip.load(Dng(), 0));
