@@ -19,6 +19,8 @@ int GdipFillRectangleI(void *graphics, void *brush, int x, int y, int width, int
 int GdipSetClipRectI(void *graphics, int x, int y, int width, int height, int combineMode);
 int GdipSaveGraphics(void *graphics, unsigned *state);
 int GdipRestoreGraphics(void *graphics, unsigned state);
+int GdipGetDC(void *graphics, void **hdc);
+int GdipReleaseDC(void *graphics, void *hdc);
 
 static double processingGamma = 1.0;
 static MagickWand *clipboard;
@@ -40,6 +42,9 @@ static int draw(void *hdc, const RECT *r, uint32_t backColor, MagickWand *image,
     void *g = NULL, *brush = NULL, *bitmap = NULL;
     if (GdipCreateFromHDC(hdc, &g) != 0)
         return 0;
+    int own = g == hdc; /* the caller's own graphics (a printer's page), busy while its HDC is out: freed meanwhile */
+    if (own)
+        GdipReleaseDC(g, hdc);
     unsigned state;
     GdipSaveGraphics(g, &state);
     GdipSetClipRectI(g, r->left, r->top, r->right - r->left, r->bottom - r->top, 0);
@@ -63,7 +68,9 @@ static int draw(void *hdc, const RECT *r, uint32_t backColor, MagickWand *image,
         free(pixels);
     }
     GdipRestoreGraphics(g, state);
-    if (g != hdc)
+    if (own)
+        GdipGetDC(g, &hdc);
+    else
         GdipDeleteGraphics(g);
     return ok;
 }

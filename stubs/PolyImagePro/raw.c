@@ -322,6 +322,7 @@ static uint32_t develop(Session *s, Raw *r, int useCameraWB, int copyMetadata, i
     if (copyMetadata)
         copy_metadata(r, w);
     pip_replace(s, w);
+    s->hasRect = 0, free(s->opMask), s->opMask = NULL; /* a new image comes with no selection */
     s->format = r->lr->idata.dng_version ? 70 : 59; /* DNG, else RAW */
     s->originalWidth = (uint32_t)(r->lr->sizes.flip & 4 ? r->lr->sizes.height : r->lr->sizes.width);
     s->originalHeight = (uint32_t)(r->lr->sizes.flip & 4 ? r->lr->sizes.width : r->lr->sizes.height);

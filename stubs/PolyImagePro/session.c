@@ -69,6 +69,7 @@ void pip_set_image(Session *s, MagickWand *w, int format)
     if (s->frames)
         DestroyMagickWand(s->frames);
     s->frames = NULL;
+    s->hasRect = 0, free(s->opMask), s->opMask = NULL; /* a new image comes with no selection */
     s->wand = w;
     s->format = format;
     s->originalWidth = (uint32_t)MagickGetImageWidth(w);

@@ -164,5 +164,34 @@ namespace PolyImageProNet.Tests
                 }
             }
         }
+
+        [Fact]
+        public void PrintingToAPrinterFileCarriesTheImage()
+        {
+            using(PolyImagePro pip = Engine.Licensed())
+            {
+                Assert.True(pip.load(TestImages.Png(), 0));
+                string ps = Path.Combine(TestImages.Folder, "page.ps"), png = Path.Combine(TestImages.Folder, "page.png");
+                var doc = new PrintDocument();
+                doc.PrinterSettings.PrintToFile = true;
+                doc.PrinterSettings.PrintFileName = ps;
+                Rectangle margins = Rectangle.Empty;
+                doc.PrintPage += (s, e) =>
+                {
+                    margins = e.MarginBounds;
+                    IntPtr hdc = e.Graphics.GetHdc();
+                    Assert.True(pip.printImage(hdc, e.MarginBounds, false, true, false, false), pip.lastErrorMessage);
+                    e.Graphics.ReleaseHdc(hdc);
+                };
+                doc.Print();
+                // Ghostscript renders the page at 100 dpi: one pixel a page unit.
+                System.Diagnostics.Process.Start("gs", "-q -sDEVICE=png16m -r100 -o " + png + " " + ps).WaitForExit();
+                using(Bitmap page = new Bitmap(png))
+                {
+                    Assert.Equal(Color.FromArgb(255, 0, 0), At(page, margins.Left + margins.Width / 4, margins.Top + 5));
+                    Assert.Equal(Color.FromArgb(0, 0, 255), At(page, margins.Right - 5, margins.Top + 5));
+                }
+            }
+        }
     }
 }

@@ -102,6 +102,11 @@ namespace PolyImageProNet.Tests
                 Assert.Equal(new Rectangle(-1, -1, 0, 0), rects[rects.Count - 1]);
                 Assert.True(pip.opNegative());
                 Assert.Equal("255,0,0", Px(pip, 7, 5));
+
+                Assert.True(pip.setOpRectangle(new Rectangle(0, 0, 1, 1)));
+                Assert.True(pip.load(TestImages.Png(), 0)); // a new image comes with no selection
+                Assert.True(pip.opNegative());
+                Assert.Equal("255,255,0", Px(pip, 7, 5));
             }
         }
 
