@@ -303,7 +303,6 @@ NUMBER_FIELD(ExposureTime, double, EXIF, 0x829a, EXIF_FORMAT_RATIONAL)
 NUMBER_FIELD(FNumber, double, EXIF, 0x829d, EXIF_FORMAT_RATIONAL)
 NUMBER_FIELD(CompressedBitsPerPixel, double, EXIF, 0x9102, EXIF_FORMAT_RATIONAL)
 NUMBER_FIELD(ShutterSpeed, double, EXIF, 0x9201, EXIF_FORMAT_SRATIONAL)
-NUMBER_FIELD(ApertureValue, double, EXIF, 0x9202, EXIF_FORMAT_RATIONAL)
 NUMBER_FIELD(BrightnessValue, double, EXIF, 0x9203, EXIF_FORMAT_SRATIONAL)
 NUMBER_FIELD(ExposureBiasValue, double, EXIF, 0x9204, EXIF_FORMAT_SRATIONAL)
 NUMBER_FIELD(MaxApertureValue, double, EXIF, 0x9205, EXIF_FORMAT_RATIONAL)
@@ -340,6 +339,20 @@ TRIPLE_FIELD(GPSTimeStamp, GPS, 0x07)
 TRIPLE_FIELD(GPSDestLatitude, GPS, 0x14)
 TRIPLE_FIELD(GPSDestLongitude, GPS, 0x16)
 TRIPLE_FIELD(YCbCrCoefficients, IFD0, 0x0211)
+
+/* ApertureValue (0x9202) is stored in APEX units, 2 log2 of the f-number the wrapper hands in and out. */
+uint32_t cEXIF_GetApertureValue(uint32_t h, double *v)
+{
+    uint32_t ok = get_number(h, EXIF, 0x9202, 0, v);
+    *v = ok ? pow(2, *v / 2) : 0;
+    return ok;
+}
+
+uint32_t cEXIF_PutApertureValue(uint32_t h, double v)
+{
+    double apex = v > 0 ? 2 * log2(v) : 0;
+    return put_numbers(h, EXIF, 0x9202, EXIF_FORMAT_RATIONAL, 1, &apex);
+}
 
 uint32_t cEXIF_GetWhitePoint(uint32_t h, double *x, double *y)
 {

@@ -14,6 +14,53 @@ static IptcData *object(uint32_t h)
     return h && h <= MAX_IPTC ? objects[h].data : NULL;
 }
 
+static int non_ascii(const unsigned char *p, size_t n)
+{
+    while (n--)
+        if (*p++ & 0x80)
+            return 1;
+    return 0;
+}
+
+/* Record 1:90 declares UTF-8, ahead of the datasets it covers (libiptcdata adds it last). */
+static void mark_utf8(IptcData *d)
+{
+    iptc_data_set_encoding_utf8(d);
+    IptcDataSet *cs = iptc_data_get_dataset(d, IPTC_RECORD_OBJECT_ENV, IPTC_TAG_CHARACTER_SET);
+    if (cs && d->datasets[0] != cs)
+    {
+        iptc_dataset_ref(cs);
+        iptc_data_remove_dataset(d, cs);
+        iptc_data_add_dataset_before(d, d->datasets[0], cs);
+        iptc_dataset_unref(cs);
+    }
+}
+
+/* Text is kept as UTF-8, which record 1:90 then declares; a record that declares no UTF-8 holds Latin-1,
+   turned into UTF-8 here (not the binary datasets: rasterized caption and preview). */
+static void latin1_to_utf8(IptcData *d)
+{
+    int converted = 0;
+    for (unsigned i = 0; i < d->count; i++)
+    {
+        IptcDataSet *ds = d->datasets[i];
+        if (ds->record != IPTC_RECORD_APP_2 || ds->tag == 0 || ds->tag == 125 || (ds->tag >= 200 && ds->tag <= 202) ||
+            !non_ascii(ds->data, ds->size))
+            continue;
+        unsigned char *utf8 = malloc(ds->size * 2), *q = utf8;
+        for (unsigned k = 0; k < ds->size; k++)
+            if (ds->data[k] < 0x80)
+                *q++ = ds->data[k];
+            else
+                *q++ = (unsigned char)(0xC0 | ds->data[k] >> 6), *q++ = (unsigned char)(0x80 | (ds->data[k] & 0x3F));
+        iptc_dataset_set_data(ds, utf8, (unsigned int)(q - utf8), IPTC_DONT_VALIDATE);
+        free(utf8);
+        converted = 1;
+    }
+    if (converted)
+        mark_utf8(d);
+}
+
 /* A new object holding data (IPTC-NAA datasets), or none when data is NULL. */
 uint32_t pip_iptc_new(const unsigned char *data, size_t size)
 {
@@ -21,6 +68,8 @@ uint32_t pip_iptc_new(const unsigned char *data, size_t size)
         if (!objects[h].data)
         {
             IptcData *d = data ? iptc_data_new_from_data(data, (unsigned int)size) : NULL;
+            if (d && iptc_data_get_encoding(d) != IPTC_ENCODING_UTF8)
+                latin1_to_utf8(d);
             objects[h].data = d ? d : iptc_data_new();
             objects[h].longTIFF = 0;
             return h;
@@ -109,6 +158,8 @@ static uint32_t put(uint32_t h, int tag, int index, const uint16_t *value)
         iptc_dataset_unref(ds);
     }
     iptc_dataset_set_data(ds, (const unsigned char *)text, (unsigned int)strlen(text), IPTC_DONT_VALIDATE);
+    if (non_ascii((const unsigned char *)text, strlen(text)))
+        mark_utf8(d);
     free(text);
     return 1;
 }

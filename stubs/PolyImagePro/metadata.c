@@ -30,7 +30,21 @@ uint32_t cPutImageEXIF_Info(uint32_t h, uint32_t exif)
     size_t size;
     unsigned char *data = s ? pip_exif_save(exif, &size) : NULL;
     if (data)
+    {
+        /* MagickWand writes these tags from the image's own orientation and resolution. */
+        extern uint32_t cEXIF_GetOrientation(uint32_t, int16_t *), cEXIF_GetResolutionUnits(uint32_t, int16_t *);
+        extern uint32_t cEXIF_GetXResolution(uint32_t, double *), cEXIF_GetYResolution(uint32_t, double *);
+        int16_t orientation, unit;
+        double x, y;
         MagickSetImageProfile(s->wand, "exif", data, size);
+        if (cEXIF_GetOrientation(exif, &orientation))
+            MagickSetImageOrientation(s->wand, (OrientationType)orientation);
+        if (cEXIF_GetXResolution(exif, &x) && cEXIF_GetYResolution(exif, &y))
+        {
+            MagickSetImageResolution(s->wand, x, y);
+            MagickSetImageUnits(s->wand, cEXIF_GetResolutionUnits(exif, &unit) && unit == 3 ? PixelsPerCentimeterResolution : PixelsPerInchResolution);
+        }
+    }
     free(data);
     return data != NULL;
 }
@@ -226,7 +240,7 @@ uint32_t cGetImageFileMetadata(const char *name, uint32_t strict, uint32_t favor
     (void)strict, (void)favorPhotoshopIPTC;
     MagickWand *w = NewMagickWand();
     *exif = *iptc = 0;
-    if (MagickPingImage(w, name) == MagickFalse)
+    if (MagickReadImage(w, name) == MagickFalse) /* a ping skips a PNG's profiles */
     {
         DestroyMagickWand(w);
         return 0;
@@ -343,17 +357,22 @@ uint32_t cMergeMetadata(const char *inName, const char *outName, uint32_t exif, 
     else
     {
         MagickWand *w = NewMagickWand();
+        char *format = NULL;
         if (MagickReadImageBlob(w, in, n) == MagickFalse)
             message = "The input file is not an image.";
+        else if (strcmp(format = MagickGetImageFormat(w), "TIFF") != 0 && strcmp(format, "PNG") != 0)
+            message = "The file's format cannot carry EXIF or IPTC data.";
         else
         {
+            MagickSetFirstIterator(w); /* the blocks go with the first page */
             if (exifData)
                 MagickSetImageProfile(w, "exif", exifData, exifSize);
             if (iptcData)
                 MagickSetImageProfile(w, "iptc", iptcData, iptcSize);
-            if (MagickWriteImages(w, outName, MagickTrue) == MagickFalse || !pip_tiff_write_profiles(w, outName))
+            if (!pip_write_images(w, outName, w))
                 message = "The output file cannot be written.";
         }
+        MagickRelinquishMemory(format);
         DestroyMagickWand(w);
     }
     *error = pip_bstr(message ? message : "");
@@ -413,7 +432,7 @@ uint32_t cRotateImageFileEx(const char *inName, const char *outName, int32_t op,
             MagickSetImageCompressionQuality(w, quality);
         if (ok == MagickFalse)
             message = "The rotation is not known.";
-        else if (MagickWriteImages(w, outName, MagickTrue) == MagickFalse)
+        else if (!pip_write_images(w, outName, w))
             message = "The output file cannot be written.";
     }
     DestroyMagickWand(w);

@@ -81,7 +81,7 @@ uint32_t pip_load_raw(Session *s, const char *name, ProgressCallback cb, uint32_
 int pip_tiff_put_metadata(const char *name, const unsigned char *exif, size_t exifSize, const unsigned char *iptc, size_t iptcSize);
 unsigned char *pip_tiff_exif(const char *name, size_t *size);
 void pip_tiff_attach_exif(MagickWand *w, const char *name);
-int pip_tiff_write_profiles(MagickWand *w, const char *name);
+int pip_write_images(MagickWand *w, const char *name, MagickWand *from); /* from: whose EXIF and IPTC a TIFF gets */
 uint32_t pip_exif_new(const unsigned char *data, size_t size);
 unsigned char *pip_exif_save(uint32_t handle, size_t *size);
 uint32_t pip_iptc_new(const unsigned char *data, size_t size);

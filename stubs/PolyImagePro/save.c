@@ -97,16 +97,14 @@ uint32_t cSave(uint32_t handle, const char *name, int32_t format, uint32_t appen
         MagickSetImageFormat(all, MagickGetImageFormat(w));
         set_options(s, all);
     }
-    MagickBooleanType ok = MagickWriteImages(all, name, MagickTrue);
-    if (ok == MagickFalse)
+    int ok = pip_write_images(all, name, w);
+    if (!ok)
         pip_wand_error(s, all, name);
-    else
-        pip_tiff_write_profiles(w, name);
     if (all != w)
         DestroyMagickWand(all);
     DestroyMagickWand(w);
     pip_progress(cb, arg, 100);
-    return ok == MagickTrue;
+    return ok;
 }
 
 uint32_t cSaveToMemory(uint32_t handle, int32_t format, void **data, ProgressCallback cb, uint32_t arg)

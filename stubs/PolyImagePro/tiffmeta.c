@@ -1,6 +1,6 @@
 /* Stand-in for the closed native engine PolyImagePro.dll (see ../../README.md): EXIF and IPTC in TIFF files.
-   MagickWand's TIFF writer drops the EXIF block and cuts the IPTC block short, so after it has written a
-   file the blocks are added to its first IFD here; on loading, the EXIF IFDs are read back through libexif. */
+   MagickWand's TIFF writer drops the EXIF block and cuts the IPTC block short, so the blocks are added to
+   the first IFD of the file it has written here; on loading, the EXIF IFDs are read back through libexif. */
 #include "pip.h"
 #include <libexif/exif-data.h>
 #include <stdio.h>
@@ -160,7 +160,10 @@ unsigned char *pip_tiff_exif(const char *name, size_t *size)
     uint32_t ifd0 = rd(file + 4, 4), m = ifd0 + 2 <= n ? rd(file + ifd0, 2) : 0;
     int has = 0;
     for (uint32_t i = 0; i < m && ifd0 + 2 + 12 * (i + 1) <= n; i++)
-        has |= rd(file + ifd0 + 2 + 12 * i, 2) == 34665 || rd(file + ifd0 + 2 + 12 * i, 2) == 34853;
+    {
+        uint16_t tag = (uint16_t)rd(file + ifd0 + 2 + 12 * i, 2);
+        has |= descriptive(tag) && tag != 318 && tag != 319; /* the EXIF IFDs or text tags, not the chromaticities every TIFF has */
+    }
     unsigned char *out = NULL;
     unsigned int outSize = 0;
     if (has)
@@ -186,29 +189,52 @@ unsigned char *pip_tiff_exif(const char *name, size_t *size)
     return out;
 }
 
-/* The file's EXIF as the image's "exif" profile, when it is a TIFF that has one and the image none. */
+/* A PNG's eXIf chunk (which MagickWand does not read back after the image data) as an APP1 payload, or NULL. */
+static unsigned char *png_exif(const char *name, size_t *size)
+{
+    size_t n;
+    unsigned char *file = pip_read_file(name, &n), *out = NULL;
+    be = 1;
+    for (size_t i = 8; file && n > 8 && memcmp(file, "\x89PNG", 4) == 0 && i + 12 <= n && !out; i += 12 + rd(file + i, 4))
+        if (memcmp(file + i + 4, "eXIf", 4) == 0 && i + 12 + rd(file + i, 4) <= n)
+        {
+            *size = 6 + rd(file + i, 4);
+            out = malloc(*size);
+            memcpy(out, "Exif\0\0", 6);
+            memcpy(out + 6, file + i + 8, *size - 6);
+        }
+    free(file);
+    return out;
+}
+
+/* The file's EXIF as the image's "exif" profile, when it is a TIFF or a PNG that has one and the image none. */
 void pip_tiff_attach_exif(MagickWand *w, const char *name)
 {
     size_t size = 0;
     unsigned char *had = MagickGetImageProfile(w, "exif", &size);
     MagickRelinquishMemory(had);
-    unsigned char *exif = size ? NULL : pip_tiff_exif(name, &size);
+    unsigned char *exif = NULL;
+    if (!size && !(exif = pip_tiff_exif(name, &size)))
+        exif = png_exif(name, &size);
     if (exif)
         MagickSetImageProfile(w, "exif", exif, size);
     free(exif);
 }
 
-/* After MagickWand wrote the image to a TIFF file: its EXIF and IPTC profiles added to the file. */
-int pip_tiff_write_profiles(MagickWand *w, const char *name)
+/* Writes the images to the file. A TIFF gets the EXIF and IPTC profiles of from's image in its first IFD here,
+   and its pages no IPTC of MagickWand's, which it cuts short, at times so that it can't read the file back. */
+int pip_write_images(MagickWand *w, const char *name, MagickWand *from)
 {
-    char *format = MagickGetImageFormat(w);
+    char *format = MagickGetImageFormat(from);
     int tiff = format && strcmp(format, "TIFF") == 0;
     MagickRelinquishMemory(format);
-    if (!tiff)
-        return 1;
-    size_t exifSize = 0, iptcSize = 0;
-    unsigned char *exif = MagickGetImageProfile(w, "exif", &exifSize), *iptc = MagickGetImageProfile(w, "iptc", &iptcSize);
-    int ok = pip_tiff_put_metadata(name, exifSize ? exif : NULL, exifSize, iptcSize ? iptc : NULL, iptcSize);
+    size_t exifSize = 0, iptcSize = 0, size;
+    unsigned char *exif = MagickGetImageProfile(from, "exif", &exifSize), *iptc = MagickGetImageProfile(from, "iptc", &iptcSize);
+    MagickResetIterator(w);
+    while (tiff && MagickNextImage(w))
+        MagickRelinquishMemory(MagickRemoveImageProfile(w, "iptc", &size));
+    int ok = MagickWriteImages(w, name, MagickTrue) == MagickTrue &&
+             (!tiff || pip_tiff_put_metadata(name, exifSize ? exif : NULL, exifSize, iptcSize ? iptc : NULL, iptcSize));
     MagickRelinquishMemory(exif);
     MagickRelinquishMemory(iptc);
     return ok;

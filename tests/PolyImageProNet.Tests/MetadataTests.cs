@@ -10,7 +10,10 @@ namespace PolyImageProNet.Tests
     {
         static string ExifTool(string args)
         {
-            var info = new ProcessStartInfo("exiftool", args) { UseShellExecute = false, RedirectStandardOutput = true };
+            var info = new ProcessStartInfo("exiftool", args)
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8
+            };
             using(Process p = Process.Start(info))
             {
                 string output = p.StandardOutput.ReadToEnd();
@@ -27,7 +30,7 @@ namespace PolyImageProNet.Tests
         {
             string jpeg = TestImages.File("tagged.jpg", System.Drawing.Imaging.ImageFormat.Jpeg);
             ExifTool("-q -overwrite_original -Make=Canon -DateTimeOriginal=\"2020:01:02 03:04:05\" -ExposureTime=1/125 " +
-                     "-GPSLatitude=48.5 -GPSLatitudeRef=N -Keywords=one -Keywords=two -City=Munich " + jpeg);
+                     "-GPSLatitude=48.5 -GPSLatitudeRef=N -Keywords=one -Keywords=two -City=München " + jpeg);
             return jpeg;
         }
 
@@ -76,11 +79,21 @@ namespace PolyImageProNet.Tests
                 string text;
                 Assert.True(fromFile.getAsString("=", "; ", out text));
                 Assert.Contains("Artist=Me", text);
+                string png = Path.Combine(TestImages.Folder, "merged.png"), gif = TestImages.File("test.gif", System.Drawing.Imaging.ImageFormat.Gif);
+                Assert.True(utilities.mergeMetaData(TestImages.Png(), png, mine, iptc, out error), error);
+                Assert.True(utilities.getImageFileMetadata(png, false, false, out fromFile, out iptc));
+                Assert.Equal("Me", fromFile.Artist);
+                Assert.Equal("two", iptc.Keyword(1));
+                Assert.False(utilities.mergeMetaData(gif, Path.Combine(TestImages.Folder, "merged.gif"), mine, null, out error));
+                Assert.NotEmpty(error);
 
                 pip.newImage(10, 10, Color.Red);
+                mine.Orientation = 6;
+                mine.XResolution = mine.YResolution = 150;
                 pip.EXIF_Info = mine;
                 string saved = Path.Combine(TestImages.Folder, "with-exif.jpg");
                 Assert.True(pip.save(saved, FormatType.JPG, false));
+                Assert.Equal("6\n150", ExifTool("-s3 -n -Orientation -XResolution " + saved));
                 Assert.True(pip.load(saved, 0));
                 Assert.Equal("Me", pip.EXIF_Info.Artist);
                 string tiff = Path.Combine(TestImages.Folder, "with-exif.tif");
@@ -101,7 +114,7 @@ namespace PolyImageProNet.Tests
                 IPTC_ObjectInfo iptc = pip.IPTC_Info;
                 Assert.Equal(2, iptc.Keyword_Count);
                 Assert.Equal("one", iptc.Keyword(0));
-                Assert.Equal("Munich", iptc.City);
+                Assert.Equal("München", iptc.City); // Latin-1, as the record declares no character set
                 Assert.Throws<NoIPTCDataException>(() => iptc.Keyword(2));
                 Assert.Throws<NoIPTCDataException>(() => iptc.Headline);
 
@@ -110,6 +123,7 @@ namespace PolyImageProNet.Tests
                 mine.Keyword(1, "beta");
                 mine.Keyword(0, "gamma");
                 mine.Headline = "Head";
+                mine.City = "Zürich";
                 mine.ExtendedRecord(200, "extra");
                 string copy = Path.Combine(TestImages.Folder, "merged-iptc.jpg"), error;
                 var utilities = new Utilities();
@@ -126,6 +140,7 @@ namespace PolyImageProNet.Tests
                 Assert.Equal("extra", value);
                 Assert.Equal("Canon", exif.Make);
                 Assert.Equal("gamma, beta", ExifTool("-s3 -Keywords " + copy));
+                Assert.Equal("Zürich", ExifTool("-s3 -City " + copy));
                 string text;
                 Assert.True(iptc.getAsString("=", "; ", out text));
                 Assert.Contains("Headline=Head", text);
@@ -137,6 +152,19 @@ namespace PolyImageProNet.Tests
                 Assert.True(pip.load(tiff, 0));
                 Assert.Equal("Head", pip.IPTC_Info.Headline);
                 Assert.Equal(2, pip.IPTC_Info.Keyword_Count);
+
+                string pages = Path.Combine(TestImages.Folder, "pages.tif"), merged = Path.Combine(TestImages.Folder, "merged-pages.tif");
+                pip.newImage(10, 10, Color.Red);
+                for(int page = 0; page < 3; page++)
+                    Assert.True(pip.save(pages, FormatType.TIFF_LZW, page > 0));
+                Assert.True(utilities.mergeMetaData(pages, merged, null, mine, out error), error);
+                Assert.True(pip.load(merged, 0));
+                Assert.Equal("Head", pip.IPTC_Info.Headline);
+                ImageInfo info;
+                Assert.True(pip.getImageInfo(out info));
+                Assert.Equal(3, info.pageCount);
+                Assert.True(pip.load(merged, 2));
+                Assert.Throws<NoIPTCDataException>(() => pip.IPTC_Info); // the blocks stand on the first page
 
                 using(PolyImagePro none = Engine.Licensed())
                 {
