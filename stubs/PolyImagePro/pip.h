@@ -79,7 +79,6 @@ uint32_t cLoadDataEx(uint32_t handle, const unsigned char *data, uint32_t length
 int pip_convert(MagickWand *w, const void *profile, size_t size, int32_t intent);
 uint32_t pip_load_raw(Session *s, const char *name, ProgressCallback cb, uint32_t arg);
 int pip_tiff_put_metadata(const char *name, const unsigned char *exif, size_t exifSize, const unsigned char *iptc, size_t iptcSize);
-unsigned char *pip_tiff_exif(const char *name, size_t *size);
 void pip_tiff_attach_exif(MagickWand *w, const char *name);
 int pip_write_images(MagickWand *w, const char *name, MagickWand *from); /* from: whose EXIF and IPTC a TIFF gets */
 uint32_t pip_exif_new(const unsigned char *data, size_t size);

@@ -25,16 +25,22 @@ static uint32_t value_size(const Entry *e)
     return (e->type < 14 ? sizes[e->type] : 1) * e->count;
 }
 
-/* The file when it is a TIFF, its byte order noted. */
+/* Whether the data is a TIFF, its byte order noted. */
+static int is_tiff(const unsigned char *data, size_t size)
+{
+    be = size >= 8 && data[0] == 'M';
+    return size >= 8 && ((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42));
+}
+
+/* The file when it is a TIFF. */
 static unsigned char *read_file(const char *name, size_t *size)
 {
     unsigned char *data = pip_read_file(name, size);
-    if (data && (*size < 8 || !((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42))))
+    if (data && !is_tiff(data, *size))
     {
         free(data);
         return NULL;
     }
-    be = data && data[0] == 'M';
     return data;
 }
 
@@ -151,12 +157,8 @@ int pip_tiff_put_metadata(const char *name, const unsigned char *exif, size_t ex
 }
 
 /* The EXIF IFDs of a TIFF file as an APP1 payload (without the image's structure tags), or NULL. */
-unsigned char *pip_tiff_exif(const char *name, size_t *size)
+static unsigned char *tiff_exif(const unsigned char *file, size_t n, size_t *size)
 {
-    size_t n;
-    unsigned char *file = read_file(name, &n);
-    if (!file)
-        return NULL;
     uint32_t ifd0 = rd(file + 4, 4), m = ifd0 + 2 <= n ? rd(file + ifd0, 2) : 0;
     int has = 0;
     for (uint32_t i = 0; i < m && ifd0 + 2 + 12 * (i + 1) <= n; i++)
@@ -184,18 +186,16 @@ unsigned char *pip_tiff_exif(const char *name, size_t *size)
         exif_data_unref(d);
         free(app1);
     }
-    free(file);
     *size = outSize;
     return out;
 }
 
 /* A PNG's eXIf chunk (which MagickWand does not read back after the image data) as an APP1 payload, or NULL. */
-static unsigned char *png_exif(const char *name, size_t *size)
+static unsigned char *png_exif(const unsigned char *file, size_t n, size_t *size)
 {
-    size_t n;
-    unsigned char *file = pip_read_file(name, &n), *out = NULL;
+    unsigned char *out = NULL;
     be = 1;
-    for (size_t i = 8; file && n > 8 && memcmp(file, "\x89PNG", 4) == 0 && i + 12 <= n && !out; i += 12 + rd(file + i, 4))
+    for (size_t i = 8; n > 8 && memcmp(file, "\x89PNG", 4) == 0 && i + 12 <= n && !out; i += 12 + rd(file + i, 4))
         if (memcmp(file + i + 4, "eXIf", 4) == 0 && i + 12 + rd(file + i, 4) <= n)
         {
             *size = 6 + rd(file + i, 4);
@@ -203,7 +203,6 @@ static unsigned char *png_exif(const char *name, size_t *size)
             memcpy(out, "Exif\0\0", 6);
             memcpy(out + 6, file + i + 8, *size - 6);
         }
-    free(file);
     return out;
 }
 
@@ -213,9 +212,11 @@ void pip_tiff_attach_exif(MagickWand *w, const char *name)
     size_t size = 0;
     unsigned char *had = MagickGetImageProfile(w, "exif", &size);
     MagickRelinquishMemory(had);
-    unsigned char *exif = NULL;
-    if (!size && !(exif = pip_tiff_exif(name, &size)))
-        exif = png_exif(name, &size);
+    size_t n;
+    unsigned char *file = size ? NULL : pip_read_file(name, &n), *exif = NULL;
+    if (file)
+        exif = is_tiff(file, n) ? tiff_exif(file, n, &size) : png_exif(file, n, &size);
+    free(file);
     if (exif)
         MagickSetImageProfile(w, "exif", exif, size);
     free(exif);
