@@ -119,6 +119,13 @@ namespace MySqlInstaller
 
 		const string cIniFileName = "my-medium.ini";
 
+		// The install thread changes the controls on the form's own thread, without waiting; once
+		// the form is closed there are none to change, and the install goes on.
+		private void UpdateControls(MethodInvoker change)
+		{
+			if(IsHandleCreated) BeginInvoke(change);
+		}
+
 		private void InstallMySql()
 		{
 			string mysqlServiceName = "MySql";
@@ -135,9 +142,11 @@ namespace MySqlInstaller
 			// touching it.
 			if(sc != null)
 			{
+				UpdateControls(delegate {
 				lbl3.Text = "MySql already installed.";
 				pbInstall.Value = 100;
 				butCancel.Text = "Close";			
+				});
 				return;
 			}
 
@@ -194,8 +203,7 @@ namespace MySqlInstaller
 					}
 				}
 			}
-			pbInstall.Value = 25;
-			lbl3.Text = "Configuring MySql server...";
+			UpdateControls(delegate { pbInstall.Value = 25; lbl3.Text = "Configuring MySql server..."; });
 			int port = 3306;
 			using(Process p = new Process())
 			{
@@ -213,17 +221,17 @@ namespace MySqlInstaller
 			
 			// The progress steps 25+25+10+15+25 add up to 100, the bar's default Maximum. A Value
 			// above Maximum throws, so changing one step means adjusting another.
-			pbInstall.Value += 25;
+			UpdateControls(delegate { pbInstall.Value += 25; });
 			
 			sc = new ServiceController(mysqlServiceName);
 			sc.Start();
 			sc.WaitForStatus(ServiceControllerStatus.Running);
-			pbInstall.Value += 10;
+			UpdateControls(delegate { pbInstall.Value += 10; });
 			System.Threading.Thread.Sleep(10000);
 			
 			string password =  "<root-password>";
 
-			pbInstall.Value += 15;
+			UpdateControls(delegate { pbInstall.Value += 15; });
 				
 			Console.WriteLine("Data Source=localhost;database=mysql;" + (port > 0 ? "port=" + port + ";" : "") + "user id=root;password=;");
 			// Connects as root with an empty password, which only matches a freshly installed
@@ -247,9 +255,11 @@ namespace MySqlInstaller
 				myConnect.Close();
 			}
 
+			UpdateControls(delegate {
 			pbInstall.Value += 25;
 			lbl3.Text = "MySql installed successfully.";
 			butCancel.Text = "Close";			
+			});
 		}
 
 		private void butCancel_Click(object sender, System.EventArgs e)
@@ -259,9 +269,14 @@ namespace MySqlInstaller
 
 		private void tmrStart_Tick(object sender, System.EventArgs e)
 		{
-			// The timer is disabled first so that its tick starts exactly one install thread.
+			// The timer is disabled first so that its tick starts exactly one install thread. A
+			// failure is shown in the form.
 			tmrStart.Enabled = false;
-			System.Threading.Thread th = new System.Threading.Thread(new System.Threading.ThreadStart(InstallMySql));
+			System.Threading.Thread th = new System.Threading.Thread(delegate()
+			{
+				try { InstallMySql(); }
+				catch(Exception ex) { UpdateControls(delegate { lbl3.Text = "MySql install failed: " + ex.Message; butCancel.Text = "Close"; }); }
+			});
 			th.Name = "Install Thread";
 			th.Start();
 		}

@@ -64,17 +64,19 @@ namespace PolyImageProNet.Tests
             return c is ProgressBar ? ((ProgressBar)c).Value.ToString() : ((Control)c).Text;
         }
 
+        /// <summary>
+        /// Shows the form, whose timer starts the install thread, and runs its messages until the
+        /// button reads Close. The install thread may touch no control itself.
+        /// </summary>
         static frmMain Install()
         {
+            Control.CheckForIllegalCrossThreadCalls = true;
             frmMain form = new frmMain();
-            try
+            form.Show();
+            for(DateTime end = DateTime.Now.AddMinutes(2); Field(form, "butCancel") != "Close" && DateTime.Now < end; )
             {
-                typeof(frmMain).GetMethod("InstallMySql", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-            }
-            catch(TargetInvocationException e)
-            {
-                form.Dispose();
-                throw e.InnerException;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
             }
             return form;
         }
@@ -112,8 +114,8 @@ namespace PolyImageProNet.Tests
         public void AnEntryOutsideTheTargetFolderFailsTheInstall()
         {
             MakeZip("../escaped.txt");
-            Exception e = Assert.ThrowsAny<Exception>(() => Install());
-            Assert.Contains("outside the target folder", e.Message);
+            using(frmMain form = Install())
+                Assert.Contains("outside the target folder", Field(form, "lbl3"));
             Assert.False(File.Exists(Path.Combine(m_Folder, "MySql", "escaped.txt")));
         }
     }
