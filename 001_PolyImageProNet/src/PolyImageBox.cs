@@ -605,6 +605,7 @@ namespace PolyImageProNet
 
 		protected override void OnSizeChanged(EventArgs e)
 		{
+			base.OnSizeChanged(e);
 			resetDisplayInfo();
 		}
 		/// <summary>
@@ -651,10 +652,11 @@ namespace PolyImageProNet
 						break;
 				}
 
-				// A new origin outside 0..height is ignored. When the visible span would run past
-				// the bottom, the origin is pulled back so the last rows fill the view. For
-				// example, with height 1000, a view of 300 pixels at scale 1 and newOrigin 800, it
-				// becomes 700.
+				// A new origin below 0 becomes 0, and one past height is ignored. When the visible
+				// span would run past the bottom, the origin is pulled back so the last rows fill the
+				// view. For example, with height 1000, a view of 300 pixels at scale 1 and newOrigin
+				// 800, it becomes 700.
+				newOrigin = Math.Max(newOrigin, 0);
 				if(newOrigin != m_Origin.Y && newOrigin >= 0 && newOrigin <= (int)info.height)
 				{
 					Rectangle op = clientArea();
@@ -713,6 +715,7 @@ namespace PolyImageProNet
 
 				// This works like the vertical case. Widths past the right edge are pulled back so
 				// the last columns fill the view.
+				newOrigin = Math.Max(newOrigin, 0);
 				if(newOrigin != m_Origin.X && newOrigin >= 0 && newOrigin <= (int)info.width)
 				{
 					Rectangle op = clientArea();
@@ -870,8 +873,8 @@ namespace PolyImageProNet
 				if (m_BorderStyle != Border3DStyle.Flat)
 				{
 					Size sz = SystemInformation.Border3DSize;
-					rect.Height -= (sz.Height * 2) - 1;
-					rect.Width -= (sz.Width * 2) - 1;
+					rect.Height -= (sz.Height * 2) + 1;
+					rect.Width -= (sz.Width * 2) + 1;
 				}
 
 				long scaledWidth = (long)(info.width * m_Scale);
@@ -951,9 +954,11 @@ namespace PolyImageProNet
 
 		void drawArea(Graphics g)
 		{
-			Pen p = new Pen(m_PenColor.color());
-			Rectangle rect = image2Client(m_OpRect);
-			g.DrawRectangle(p, rect);
+			using(Pen p = new Pen(m_PenColor.color()))
+			{
+				Rectangle rect = image2Client(m_OpRect);
+				g.DrawRectangle(p, rect);
+			}
 		}
 
 		/// <summary>

@@ -648,9 +648,12 @@ namespace PolyImageProNet
 
 		public bool loadStream(System.IO.Stream st, string fileType)
 		{
-			// The buffer is sized to the whole stream length, so the stream must support Length.
-			byte[] data =  new byte[st.Length];
-			st.Read(data, 0, data.Length);
+			// The buffer is sized to the rest of the stream, so the stream must support Length, and
+			// it is read until full, since one read may return fewer bytes.
+			byte[] data =  new byte[st.Length - st.Position];
+			int read = 0, n;
+			while(read < data.Length && (n = st.Read(data, read, data.Length - read)) > 0)
+				read += n;
 
 			// Loads page 0 with a zero box size and bilinear resampling.
 			return loadData(data, 0, fileType, 0, 0, ResampleType.Bilinear);
@@ -801,6 +804,7 @@ namespace PolyImageProNet
 			{
 				PolyImageProDLL.cDestroySession(m_Session);
 				m_Session = session;
+				PolyImageProDLL.cRegisterPushUndoRedoCallback(m_Session, m_PushUndoRedoCallback, 0);
 				// Replacing the whole session counts as a load, so LoadComplete fires rather than
 				// ImageChanged.
 				fireLoadCompleteEvent(true);

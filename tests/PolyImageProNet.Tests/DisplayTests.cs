@@ -86,7 +86,52 @@ namespace PolyImageProNet.Tests
                 Assert.Equal(new Rectangle(10, 20, 50, 50), rects[rects.Count - 1]);
                 Assert.Equal(new[] { new Point(60, 70) }, ups);
                 Assert.True(box.validOpRect);
+
+                // Disposed with the selection still drawn: its marquee timer stops.
+                box.Dispose();
+                for(int i = 0; i < 10; i++, System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
             }
+        }
+
+        [Fact]
+        public void TheViewFollowsResizingScrollingAndACopiedImage()
+        {
+            Engine.Grant(true);
+            TestBox box = new TestBox(), other = new TestBox();
+            using(Form form = new Form())
+            {
+                form.ClientSize = new Size(200, 150);
+                box.Dock = DockStyle.Fill;
+                form.Controls.Add(box);
+                form.Show();
+                other.PIP.newImage(100, 600, Color.White);
+                box.copyFrom(other);
+                Engine.Grant(false);
+                box.autoScaleDisplay = false;
+                Application.DoEvents();
+
+                // The copy stays in the box's own image object, whose events reach the box.
+                Assert.True(box.PIP.setOpRectangle(new Rectangle(1, 1, 5, 5)));
+                Assert.True(box.validOpRect);
+
+                int resized = 0;
+                box.Resize += (s, e) => resized++;
+                form.ClientSize = new Size(200, 250);
+                Application.DoEvents();
+                Assert.Equal(1, resized);
+
+                // A page up from less than a page below the top reaches the first row.
+                box.origin = new Point(0, 50);
+                VScrollBar bar = null;
+                foreach(Control c in box.Controls)
+                    if(c is VScrollBar) bar = (VScrollBar)c;
+                Assert.True(bar.Visible);
+                typeof(ScrollBar).GetMethod("OnScroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(bar, new object[] { new ScrollEventArgs(ScrollEventType.LargeDecrement, 50) });
+                Assert.Equal(0, box.origin.Y);
+            }
+            other.Dispose();
         }
 
         [Fact]

@@ -140,6 +140,14 @@ namespace PolyImageProNet.Tests
                 Assert.Equal(2u * 8 * 6 * 3, pip.undoDataSize());
                 pip.purgeUndo();
                 Assert.False(pip.popUndo());
+
+                // A copy's new session goes on reporting its pushes.
+                Engine.Grant(true);
+                Assert.True(pip.copyFrom(pip));
+                Engine.Grant(false);
+                pushes.Clear();
+                Assert.True(pip.opNegative());
+                Assert.Equal(new[] { true }, pushes);
             }
         }
 
