@@ -657,7 +657,7 @@ namespace PolyImageProNet
 				// view. For example, with height 1000, a view of 300 pixels at scale 1 and newOrigin
 				// 800, it becomes 700.
 				newOrigin = Math.Max(newOrigin, 0);
-				if(newOrigin != m_Origin.Y && newOrigin >= 0 && newOrigin <= (int)info.height)
+				if(newOrigin != m_Origin.Y && newOrigin <= (int)info.height)
 				{
 					Rectangle op = clientArea();
 					// This is the number of image rows that fit in the view at the chosen scale.
@@ -716,7 +716,7 @@ namespace PolyImageProNet
 				// This works like the vertical case. Widths past the right edge are pulled back so
 				// the last columns fill the view.
 				newOrigin = Math.Max(newOrigin, 0);
-				if(newOrigin != m_Origin.X && newOrigin >= 0 && newOrigin <= (int)info.width)
+				if(newOrigin != m_Origin.X && newOrigin <= (int)info.width)
 				{
 					Rectangle op = clientArea();
 					int width = (int)(op.Width / m_Scale);
