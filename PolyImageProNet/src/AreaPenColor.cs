@@ -18,30 +18,30 @@ namespace PolyImageProNet
 
 		public AreaPenColor()
 		{
-			Byte red = (Byte)0;
-			Byte green = (Byte)0;
-			Byte blue = (Byte)246;
+			Byte red = 0;
+			Byte green = 0;
+			Byte blue = 246;
 
 			// Three 42-step ramps fill 126 entries: blue to red, red to green, green to blue, each
 			// byte moving by 6 per step.
 			for (int i = 0; i < 42; i++)
 			{
 				m_Colors[i] = Color.FromArgb(red, 0, blue);
-				red += (Byte)6;
-				blue -= (Byte)6;
+				red += 6;
+				blue -= 6;
 			}
 
 			for (int i = 0; i < 42; i++)
 			{
-				red -= (Byte)6;
-				green += (Byte)6;
+				red -= 6;
+				green += 6;
 				m_Colors[i+42] = Color.FromArgb(red, green, 0);
 			}
 
 			for (int i = 0; i < 42; i++)
 			{
-				blue += (Byte)6;
-				green -= (Byte)6;
+				blue += 6;
+				green -= 6;
 				m_Colors[i+84] = Color.FromArgb(0, green, blue);
 			}
 
@@ -49,7 +49,7 @@ namespace PolyImageProNet
 			m_Colors[126] = m_Colors[125];
 			m_Colors[127] = m_Colors[125];
 
-			m_Index = (Byte)0;
+			m_Index = 0;
 		}
 
 		public Color color()
@@ -58,7 +58,7 @@ namespace PolyImageProNet
 
 			if (m_Index == m_Colors.GetUpperBound (0))
 			{
-				m_Index = (Byte)0;
+				m_Index = 0;
 			}
 			else
 				m_Index++;

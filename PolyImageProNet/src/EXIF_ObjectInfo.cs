@@ -146,7 +146,7 @@ namespace PolyImageProNet
 				int t;
 				if( 0 != PolyImageProDLL.cEXIF_GetMakerNoteOffset( m_E, out t ) )
 				{
-					return (long)t;
+					return t;
 				}
 				else
 				{
@@ -242,7 +242,7 @@ namespace PolyImageProNet
 				int v;
 				if( 0 != PolyImageProDLL.cEXIF_GetPixelXDimension( m_E, out v ) )
 				{
-					return (long)v;
+					return v;
 				}
 				else
 				{
@@ -267,7 +267,7 @@ namespace PolyImageProNet
 				int v;
 				if( 0 != PolyImageProDLL.cEXIF_GetPixelYDimension( m_E, out v ) )
 				{
-					return (long)v;
+					return v;
 				}
 				else
 				{
@@ -1095,7 +1095,7 @@ namespace PolyImageProNet
 				int value;
 				if( 0 != PolyImageProDLL.cEXIF_GetSubjectXLocation( m_E, out value ) )
 				{
-					return (long)value;
+					return value;
 				}
 				else
 				{
@@ -1121,7 +1121,7 @@ namespace PolyImageProNet
 				int value;
 				if( 0 != PolyImageProDLL.cEXIF_GetSubjectYLocation( m_E, out value ) )
 				{
-					return (long)value;
+					return value;
 				}
 				else
 				{
@@ -2075,7 +2075,7 @@ namespace PolyImageProNet
 		///
 		public void putSubjectAreaRect( short centerX,short centerY,short width,short height )
 		{
-			PolyImageProDLL.cEXIF_PutSubjectAreaRect(m_E,(short)centerX,(short)centerY,(short)width,(short)height );
+			PolyImageProDLL.cEXIF_PutSubjectAreaRect(m_E,centerX,centerY,width,height );
 		}
               
                                                                           
@@ -2317,7 +2317,7 @@ namespace PolyImageProNet
 				int value;
 				if( 0 != PolyImageProDLL.cEXIF_GetInteropWidth( m_E, out value ) )
 				{
-					return (long)value;
+					return value;
 				}
 				else
 				{
@@ -2341,7 +2341,7 @@ namespace PolyImageProNet
 				int value;
 				if( 0 != PolyImageProDLL.cEXIF_GetInteropHeight( m_E, out value ) )
 				{
-					return (long)value;
+					return value;
 					
 				}
 				else

@@ -757,13 +757,12 @@ namespace PolyImageProNet
 
         /// <summary>
         /// Pattern shared by every indexed getter: the item at index is returned, or
-        /// NoIPTCDataException is thrown when the native call reports failure. The (short) cast has
-        /// no effect because index is already a short.
+        /// NoIPTCDataException is thrown when the native call reports failure.
         /// </summary>
         public string Writer_Editor2(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetWriter_Editor2(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetWriter_Editor2(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -778,7 +777,7 @@ namespace PolyImageProNet
         /// </summary>
         public void Writer_Editor2(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutWriter_Editor2(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutWriter_Editor2(m_I, index, v);
         }
 
 
@@ -882,7 +881,7 @@ namespace PolyImageProNet
         public string ObjectAttribute(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetObjectAttribute(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetObjectAttribute(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -893,7 +892,7 @@ namespace PolyImageProNet
         }
         public void ObjectAttribute(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutObjectAttribute(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutObjectAttribute(m_I, index, v);
         }
 
 
@@ -913,7 +912,7 @@ namespace PolyImageProNet
         public string SubjectReference(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetSubjectReference(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetSubjectReference(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -924,7 +923,7 @@ namespace PolyImageProNet
         }
         public void SubjectReference(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutSubjectReference(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutSubjectReference(m_I, index, v);
         }
 
 
@@ -944,7 +943,7 @@ namespace PolyImageProNet
         public string SupplementalCategory(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetSupplementalCategory(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetSupplementalCategory(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -955,7 +954,7 @@ namespace PolyImageProNet
         }
         public void SupplementalCategory(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutSupplementalCategory(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutSupplementalCategory(m_I, index, v);
         }
 
 
@@ -979,7 +978,7 @@ namespace PolyImageProNet
         public string Keyword(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetKeyword(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetKeyword(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -990,7 +989,7 @@ namespace PolyImageProNet
         }
         public void Keyword(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutKeyword(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutKeyword(m_I, index, v);
         }
 
 
@@ -1010,7 +1009,7 @@ namespace PolyImageProNet
         public string LocationCode(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetLocationCode(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetLocationCode(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1021,7 +1020,7 @@ namespace PolyImageProNet
         }
         public void LocationCode(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutLocationCode(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutLocationCode(m_I, index, v);
         }
 
 
@@ -1041,7 +1040,7 @@ namespace PolyImageProNet
         public string LocationName(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetLocationName(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetLocationName(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1052,7 +1051,7 @@ namespace PolyImageProNet
         }
         public void LocationName(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutLocationName(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutLocationName(m_I, index, v);
         }
 
 
@@ -1072,7 +1071,7 @@ namespace PolyImageProNet
         public string ReferenceService(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetReferenceService(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetReferenceService(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1083,7 +1082,7 @@ namespace PolyImageProNet
         }
         public void ReferenceService(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutReferenceService(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutReferenceService(m_I, index, v);
         }
 
 
@@ -1103,7 +1102,7 @@ namespace PolyImageProNet
         public string ReferenceDate(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetReferenceDate(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetReferenceDate(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1114,7 +1113,7 @@ namespace PolyImageProNet
         }
         public void ReferenceDate(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutReferenceDate(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutReferenceDate(m_I, index, v);
         }
 
 
@@ -1134,7 +1133,7 @@ namespace PolyImageProNet
         public string ReferenceNumber(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetReferenceNumber(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetReferenceNumber(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1145,7 +1144,7 @@ namespace PolyImageProNet
         }
         public void ReferenceNumber(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutReferenceNumber(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutReferenceNumber(m_I, index, v);
         }
 
 
@@ -1165,7 +1164,7 @@ namespace PolyImageProNet
         public string ByLine(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetByLine(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetByLine(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1176,7 +1175,7 @@ namespace PolyImageProNet
         }
         public void ByLine(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutByLine(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutByLine(m_I, index, v);
         }
 
 
@@ -1196,7 +1195,7 @@ namespace PolyImageProNet
         public string ByLineTitle(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetByLineTitle(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetByLineTitle(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1207,7 +1206,7 @@ namespace PolyImageProNet
         }
         public void ByLineTitle(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutByLineTitle(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutByLineTitle(m_I, index, v);
         }
 
 
@@ -1227,7 +1226,7 @@ namespace PolyImageProNet
         public string Contact(short index)
         {
             string retVal;
-            if (0 != PolyImageProDLL.cIPTC_GetContact(m_I, (short)(index), out retVal))
+            if (0 != PolyImageProDLL.cIPTC_GetContact(m_I, index, out retVal))
             {
                 return retVal;
             }
@@ -1238,7 +1237,7 @@ namespace PolyImageProNet
         }
         public void Contact(short index, string v)
         {
-            PolyImageProDLL.cIPTC_PutContact(m_I, (short)(index), v);
+            PolyImageProDLL.cIPTC_PutContact(m_I, index, v);
         }
 
 
@@ -1266,7 +1265,7 @@ namespace PolyImageProNet
         /// </summary>
         public void ExtendedRecord(short index, out short recordNumber, out string v)
         {
-            if (0 == PolyImageProDLL.cIPTC_GetExtendedRecord(m_I, (short)(index), out recordNumber, out v))
+            if (0 == PolyImageProDLL.cIPTC_GetExtendedRecord(m_I, index, out recordNumber, out v))
             {
                 throw new NoIPTCDataException();
             }
