@@ -492,8 +492,7 @@ namespace PolyImageProNet
 		{
 			get
 			{
-				ushort t = PolyImageProDLL.cGetImageColorTemperature(m_Session);
-				return t;
+				return PolyImageProDLL.cGetImageColorTemperature(m_Session);
 			}
 		}
 
@@ -936,13 +935,13 @@ namespace PolyImageProNet
     }
 
 		/// <summary>
-		/// Wraps the engine's pixel buffer, copies it into a bitmap that GDI+ owns, and returns
-		/// only that copy. The wrapping bitmap is disposed in every case.
+		/// Copies the engine's pixel buffer into a bitmap that GDI+ owns and returns it. A bitmap
+		/// left unfinished by a failure is disposed.
 		/// </summary>
 		private Bitmap getBitmapFromBitsPtr(IntPtr bitsPtr, ref ImageInfo info, System.Drawing.Imaging.PixelFormat format)
 		{
 			Bitmap bm = null;
-			Bitmap bmReverse = null;
+			Bitmap result = null;
 
 			try
 			{
@@ -960,30 +959,26 @@ namespace PolyImageProNet
 				}
 				bm.UnlockBits(data);
 
-				bool success = (info.bitsPerPixel <= 8);
-
 				// Indexed formats need the session's colour table, through which their pixels are
 				// read.
-				if(success)
+				if(info.bitsPerPixel <= 8)
 				{
 					getColorPalette(info, ref bm);
 				}
 
 				// The bitmap owns its copy of the rows, already the right way up, so later edits to the
 				// session do not alter a bitmap already returned.
-				bmReverse = bm;
+				result = bm;
 				bm = null;
 
 			}
 			finally
 			{
-				bool success;
-				success = !(bm == null);
-				if(success)
+				if(bm != null)
 					bm.Dispose();
       }
 
-			return bmReverse;
+			return result;
 		}
 
 		/// <summary>
@@ -1086,21 +1081,12 @@ namespace PolyImageProNet
 
 		public bool getPhysicalPixelsPerInch(out ushort DPI_X, out ushort DPI_Y)
 		{
-			ushort x,  y;
-			bool success = (PolyImageProDLL.cGetPhysicalPixelsPerInch(m_Session, out x,  out y) != 0);
-			DPI_X = x;
-			DPI_Y = y;
-			return success;
+			return (PolyImageProDLL.cGetPhysicalPixelsPerInch(m_Session, out DPI_X, out DPI_Y) != 0);
 		}
 
 		public bool getPixelColor(Point imagePos, out ushort red, out ushort green, out ushort blue)
 		{
-			ushort r, g, b;
-			bool success = (PolyImageProDLL.cGetPixelColor(m_Session, imagePos.X, imagePos.Y, out r, out g, out b) != 0);
-			red = r;
-			green = g;
-			blue = b;
-			return success; 
+			return (PolyImageProDLL.cGetPixelColor(m_Session, imagePos.X, imagePos.Y, out red, out green, out blue) != 0);
 		}
 
 		public bool getTransparentColorInfo(out Color color, out short tolerance)
@@ -1537,9 +1523,8 @@ namespace PolyImageProNet
 			// Green and blue get dummy one-element arrays with a length of 0, so only the red
 			// coefficients are passed with a nonzero count.
 			int len = coeffs.GetLength(0);
-			int zero = 0;
 			bool success = (PolyImageProDLL.cOpRadialDistortionAdjust2(m_Session, coeffs, (byte)len,
-				new double[1], (byte)zero, new double[1], (byte)zero, resampleMethod, m_CallBack, 0) != 0);
+				new double[1], 0, new double[1], 0, resampleMethod, m_CallBack, 0) != 0);
 
 			if(success)
 				fireImageChangedEvent();
@@ -1764,9 +1749,9 @@ namespace PolyImageProNet
 				// Entries are 4-byte RGBQUADs stored blue, green, red, reserved, so red is at +2
 				// and blue at +0.
 				Color c = 
-				Color.FromArgb((int)(System.Runtime.InteropServices.Marshal.ReadByte(BIPtr, (offset + i * 4 + 2))),
-												(int)(System.Runtime.InteropServices.Marshal.ReadByte(BIPtr, (offset + i * 4 + 1))),
-												(int)(System.Runtime.InteropServices.Marshal.ReadByte(BIPtr, (offset + i * 4))));
+				Color.FromArgb(System.Runtime.InteropServices.Marshal.ReadByte(BIPtr, offset + i * 4 + 2),
+												System.Runtime.InteropServices.Marshal.ReadByte(BIPtr, offset + i * 4 + 1),
+												System.Runtime.InteropServices.Marshal.ReadByte(BIPtr, offset + i * 4));
 
 
 				pal.Entries[i] = c;
