@@ -169,7 +169,7 @@ namespace PolyImageProNet
 			get { return m_AutoScale; }
 			set
 			{
-				bool update = (value == m_AutoScale) ? false : true;
+				bool update = (value != m_AutoScale);
 				m_AutoScale = value;
 				// Switching scale mode drops the cached display data and recomputes the scroll
 				// bars.
@@ -183,7 +183,7 @@ namespace PolyImageProNet
 			get { return m_Scale; }
 			set
 			{
-				bool update = (value == m_Scale) ? false : true;
+				bool update = (value != m_Scale);
 				m_Scale = value;
 				// The fixed scale only matters when auto scale is off, so no reset is done
 				// otherwise.
@@ -197,7 +197,7 @@ namespace PolyImageProNet
 			get { return m_ExpansionLimit; }
 			set
 			{
-				bool update = (value == m_ExpansionLimit) ? false : true;
+				bool update = (value != m_ExpansionLimit);
 				m_ExpansionLimit = value;
 				if (update && m_AutoScale) Invalidate();
 			}
@@ -209,7 +209,7 @@ namespace PolyImageProNet
 			get { return m_Gamma; }
 			set
 			{
-				bool update = (value == m_Gamma) ? false : true;
+				bool update = (value != m_Gamma);
 				m_Gamma = value;
 				if (update)
 				{
@@ -225,7 +225,7 @@ namespace PolyImageProNet
 			get { return m_ShowTransparency; }
 			set
 			{
-				bool update = (value == m_ShowTransparency) ? false : true;
+				bool update = (value != m_ShowTransparency);
 				m_ShowTransparency = value;
 				if (update)
 					Invalidate();
@@ -238,7 +238,7 @@ namespace PolyImageProNet
 			get { return m_ResampleType; }
 			set
 			{
-				bool update = (value == m_ResampleType) ? false : true;
+				bool update = (value != m_ResampleType);
 				m_ResampleType = value;
 				if (update)
 					Invalidate();
@@ -250,7 +250,7 @@ namespace PolyImageProNet
 			get { return m_Origin; }
 			set
 			{
-				bool changed = (value != m_Origin) ? true : false;
+				bool changed = (value != m_Origin);
 				m_Origin = value;
 				if (changed && !m_AutoScale)
 				{
@@ -510,7 +510,6 @@ namespace PolyImageProNet
 			base.OnMouseUp (e);
 
 			ImageInfo info;
-			Point pt = new Point(e.X,e.Y);
 			switch(m_DrawingState)
 			{
 			case DrawingState.StartSelected:
@@ -741,22 +740,22 @@ namespace PolyImageProNet
 		{
 			Rectangle clientRect = new Rectangle();
 
-			Point m_DrawingOrigin;
+			Point drawingOrigin;
 
 			if (m_AutoScale)
 			{
-				m_DrawingOrigin = new Point(0, 0);
+				drawingOrigin = new Point(0, 0);
 			}
 			else
 			{
-				m_DrawingOrigin = m_Origin;
+				drawingOrigin = m_Origin;
 			}
 
 			// Image to client: scale the image position, subtract the scaled scroll origin, then
 			// add the centering offset. For example, X=100, origin 40, scale 2 and offset 0 give
 			// client X=120.
-			double ucx = m_DrawingOrigin.X * m_ActualScale;
-			double ucy = m_DrawingOrigin.Y * m_ActualScale;
+			double ucx = drawingOrigin.X * m_ActualScale;
+			double ucy = drawingOrigin.Y * m_ActualScale;
 
 			double dtx = imageRect.X * m_ActualScale;
 			double dty = imageRect.Y * m_ActualScale;
@@ -775,19 +774,19 @@ namespace PolyImageProNet
 		{
 			Rectangle imageRect = new Rectangle();
 
-			Point m_DrawingOrigin;
+			Point drawingOrigin;
 
 			if (m_AutoScale)
 			{
-				m_DrawingOrigin = new Point(0, 0);
+				drawingOrigin = new Point(0, 0);
 			}
 			else
 			{
-				m_DrawingOrigin = m_Origin;
+				drawingOrigin = m_Origin;
 			}
 
-			double ucx = m_DrawingOrigin.X;
-			double ucy = m_DrawingOrigin.Y;
+			double ucx = drawingOrigin.X;
+			double ucy = drawingOrigin.Y;
 
 			// This is the inverse of image2Client. Remove the offset, divide by the scale, add the
 			// origin, and round to the nearest pixel.
@@ -809,19 +808,19 @@ namespace PolyImageProNet
 		{
 			Point imagePoint = new Point();
 
-			Point m_DrawingOrigin;
+			Point drawingOrigin;
 
 			if (m_AutoScale)
 			{
-				m_DrawingOrigin = new Point(0, 0);
+				drawingOrigin = new Point(0, 0);
 			}
 			else
 			{
-				m_DrawingOrigin = m_Origin;
+				drawingOrigin = m_Origin;
 			}
 
-			double ucx = m_DrawingOrigin.X;
-			double ucy = m_DrawingOrigin.Y;
+			double ucx = drawingOrigin.X;
+			double ucy = drawingOrigin.Y;
 
 			double dtx = (clientPoint.X - m_Offset.X) / m_ActualScale;
 			double dty = (clientPoint.Y - m_Offset.Y) / m_ActualScale;
@@ -968,8 +967,8 @@ namespace PolyImageProNet
 		bool inBox(Point location, Size offset, Size size, Point cursorPoint)
 		{
 			Point midPoint = new Point(location.X + offset.Width, location.Y + offset.Height);
-			Size resize = new Size(size.Width / 2, size.Height / 2);
-			midPoint.Offset(-resize.Width, -resize.Height);
+			Size halfSize = new Size(size.Width / 2, size.Height / 2);
+			midPoint.Offset(-halfSize.Width, -halfSize.Height);
 			Rectangle rect = new Rectangle(midPoint, size);
 			return rect.Contains(cursorPoint);
 		}
@@ -1021,23 +1020,23 @@ namespace PolyImageProNet
 				Rectangle clientRect = image2Client(m_OpRect);
 				// The corner handles are 6 by 6 pixels centered on each corner. Corners are tested
 				// before edges, so they win where the two overlap.
-				Size tenSquare = new Size(6, 6);
+				Size cornerSquare = new Size(6, 6);
 				Size hLine = new Size(clientRect.Width, 6);
 				Size vLine = new Size(6, clientRect.Height);
 
-				if (inBox(clientRect.Location, new Size(0, 0), tenSquare, cursorPoint))
+				if (inBox(clientRect.Location, new Size(0, 0), cornerSquare, cursorPoint))
 				{
 					anchor = SizingSpotType.TopLeft;
 				}
-				else if (inBox(clientRect.Location, new Size(clientRect.Width, 0), tenSquare, cursorPoint))
+				else if (inBox(clientRect.Location, new Size(clientRect.Width, 0), cornerSquare, cursorPoint))
 				{
 					anchor = SizingSpotType.TopRight;
 				}
-				else if (inBox(clientRect.Location, new Size(clientRect.Width, clientRect.Height), tenSquare, cursorPoint))
+				else if (inBox(clientRect.Location, new Size(clientRect.Width, clientRect.Height), cornerSquare, cursorPoint))
 				{
 					anchor = SizingSpotType.BotRight;
 				}
-				else if (inBox(clientRect.Location, new Size(0, clientRect.Height), tenSquare, cursorPoint))
+				else if (inBox(clientRect.Location, new Size(0, clientRect.Height), cornerSquare, cursorPoint))
 				{
 					anchor = SizingSpotType.BotLeft;
 				}
