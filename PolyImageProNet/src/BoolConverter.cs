@@ -1,5 +1,3 @@
-using System.Collections; //namespace for the BitArray data structure.
-
 namespace PolyImageProNet
 {
     class BoolConverter

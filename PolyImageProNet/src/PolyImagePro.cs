@@ -1056,15 +1056,15 @@ namespace PolyImageProNet
 		/// </summary>
 		public bool getImageInfo(out ImageInfo info)
 		{
-			uint w, h,  od, oh, pc, iig;
+			uint w, h,  ow, oh, pc, iig;
 
 			bool success = (PolyImageProDLL.cGetImageInfo(m_Session, out w,  
-				out h, out info.bitsPerPixel, out od, out oh, out info.format, 
+				out h, out info.bitsPerPixel, out ow, out oh, out info.format, 
 				out pc, out iig, out info.gamma) != 0);
       
 			info.width = w;
 			info.height = h;
-			info.originalWidth = od;
+			info.originalWidth = ow;
 			info.originalHeight = oh;
 			info.pageCount = pc;
 			info.isGray = (iig != 0);
